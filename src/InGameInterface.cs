@@ -93,7 +93,7 @@ public class InGameInterface : MonoBehaviour
 
     public void PlaySound(string soundName)
     {
-        SoundManager.PlayInterfaceSound(new Sound(soundName, playRandomSoundInGroup: false));
+        SoundManager.PlayInterfaceSound(new Sound(soundName, playAny: false));
     }
 
     public void PlayAnySound(string soundGroupName) {

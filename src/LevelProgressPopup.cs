@@ -189,7 +189,7 @@ public class LevelProgressPopup : MonoBehaviour
         // The one-second pause lets the find feedback play before the target info closes and the
         // popup slides in.
         yield return new WaitForSeconds(1f);
-        TargetInfo.instance.Close(playSound:false);
+        TargetInfo.instance.Close(backToGame: false);
         panel.AnimateIn();
     }
 

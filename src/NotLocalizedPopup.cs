@@ -98,7 +98,7 @@ public class NotLocalizedPopup : MonoBehaviour
     {
         // A two-second wait, longer than the progress popup's, lets the level settle first.
         yield return new WaitForSeconds(2f);
-        TargetInfo.instance.Close(playSound:false);
+        TargetInfo.instance.Close(backToGame: false);
         panel.AnimateIn();
     }
 
