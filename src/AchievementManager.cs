@@ -33,6 +33,7 @@ public class AchievementManager : MonoBehaviour
 
     public void OpenAchievementUI()
     {
+        Steamworks.SteamFriends.ActivateGameOverlay("Achievements");
     }
 
     /// <summary>
@@ -84,5 +85,6 @@ public class AchievementManager : MonoBehaviour
 
     private void TryUnlockAchievement(string achievementId)
     {
+        SteamManager.SetAchievementUnlocked(achievementId);
     }
 }

@@ -3,12 +3,10 @@ using UnityEngine;
 [DisallowMultipleComponent]
 class SteamManager : MonoBehaviour
 {
-  /// <summary>
-  /// Has no body, so calls have no effect.
-  /// </summary>
   public static void SetAchievementUnlocked(string achievementId)
   {
-
+    Steamworks.SteamUserStats.SetAchievement(achievementId);
+    Steamworks.SteamUserStats.StoreStats();
   }
 
   static SteamManager instance;
