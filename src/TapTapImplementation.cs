@@ -39,6 +39,7 @@ public class TapTapImplementation : MonoBehaviour {
 			TapTapLabel.text = "";
 
 			DebugText.text = "Starting TapTap license check";
+			StartCoroutine(DoTapTapCheck());
 
 			startedTapTapCheck = true;
 		}

@@ -1,4 +1,4 @@
-// Stand-in for the Unity engine: input, screen, application, debug log, cursor, gizmos, screen capture.
+// Stand-in for the Unity engine: input, screen, application, debug log, cursor, gizmos, screen capture, Java bridge.
 using System;
 using System.Collections.Generic;
 using System.Globalization;
@@ -395,13 +395,20 @@ namespace UnityEngine
         }
     }
 
-    // Java bridge: there is no Java VM here, so calls fail as they do off Android.
+    // Java bridge: there is no Java VM here, so calls fail as they do off Android; the TapTap
+    // licence plugin stands in for a licence server that holds no licence: ready at once, then
+    // it refuses (2, "no licence").
     public class AndroidJavaClass : IDisposable
     {
         readonly string className;
         public AndroidJavaClass(string className) { this.className = className; }
         public T CallStatic<T>(string methodName, params object[] args)
         {
+            if (className == "com.dorvatra.taptapplugin.TapTapActivityProxy")
+            {
+                if (methodName == "IsLicenseCheckReady") return (T)(object)true;
+                if (methodName == "GetLicenseCheckResult") return (T)(object)2;
+            }
             throw new InvalidOperationException("AndroidJavaClass " + className + "." + methodName + ": no Java VM on this platform");
         }
         public void Dispose() { }
