@@ -94,6 +94,7 @@ public static partial class Scenes
 
         inGame.demoPanel = Panel("DemoPanel", root, Vector2.zero, new Vector2(1920f, 1080f));
         Label("Text", inGame.demoPanel.transform, Vector2.zero, new Vector2(1200f, 200f), "Demo");
+        BuildEventNotice(root);
         SettingsPanel settings = BuildSettingsPanel(root);
         inGame.settingsPanel = settings.gameObject;
         controller.settingsPanel = settings;
