@@ -240,7 +240,7 @@ namespace UnityEngine
             {
                 if (dataPath == null)
                 {
-                    string root = Environment.GetFolderPath(Environment.SpecialFolder.LocalApplicationData);
+                    string root = Environment.GetFolderPath(Environment.SpecialFolder.LocalApplicationData, Environment.SpecialFolderOption.DoNotVerify);
                     dataPath = Path.Combine(string.IsNullOrEmpty(root) ? Path.GetTempPath() : root, "SeekAndFind");
                 }
                 if (!Directory.Exists(dataPath)) Directory.CreateDirectory(dataPath);
