@@ -121,7 +121,7 @@ public static class Program
     /// <summary>A joystick button press, or an axis held for a few frames (names as the Rewired stand-in knows them).</summary>
     static void Joystick(string control, float value)
     {
-        if (joystick == null) joystick = Rewired.ReInput.controllers.PlugJoystick("Joystick");
+        if (joystick == null || !Rewired.ReInput.controllers.Joysticks.Contains(joystick)) joystick = Rewired.ReInput.controllers.PlugJoystick("Joystick");
         if (Rewired.Joystick.AxisIndex(control) >= 0)
         {
             joystick.SetAxis(control, value);
