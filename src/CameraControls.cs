@@ -53,10 +53,15 @@ public class CameraControls : MonoBehaviour
 		input = ReInput.players.GetPlayer(0);
 		// Back to the view of the last visit; LevelManager saves it when the level is left.
 		string level = LevelManager.CurrentLevel();
-		if (!LevelManager.CurrentLevelIsMenu() && SaveGame.HasLevelSessionData(level) && SaveGame.GetLastCameraOrthographicSize(level) != 0f) {
-			Vector3 saved = SaveGame.GetLastCameraPosition(level);
-			transform.position = new Vector3(saved.x, saved.y, transform.position.z);
-			cam.orthographicSize = SaveGame.GetLastCameraOrthographicSize(level);
+		if (!LevelManager.CurrentLevelIsMenu() && SaveGame.HasLevelSessionData(level)) {
+			if (SaveGame.GetLastCameraOrthographicSize(level) != 0f) {
+				Vector3 saved = SaveGame.GetLastCameraPosition(level);
+				transform.position = new Vector3(saved.x, saved.y, transform.position.z);
+				cam.orthographicSize = SaveGame.GetLastCameraOrthographicSize(level);
+			} else {
+				// A first visit stores the start view, so that leaving the level saves the view.
+				SaveGame.SetCameraData(level, transform.position, cam.orthographicSize);
+			}
 		}
 		UpdateCameraBounds();
 		CanvasHelper.OnResolutionOrOrientationChanged.AddListener(UpdateCameraBounds);
