@@ -27,7 +27,9 @@ public static partial class Scenes
         new GameObject("CanvasHelper").AddComponent<CanvasHelper>();
         new GameObject("CustomCursor").AddComponent<CustomCursor>().cursors = CursorStates();
 
-        new GameObject("EventSystem").AddComponent<EventSystem>();
+        GameObject eventSystem = new GameObject("EventSystem");
+        eventSystem.AddComponent<EventSystem>();
+        eventSystem.AddComponent<UIInputHelper>().inputModule = eventSystem.AddComponent<Rewired.Integration.UnityUI.RewiredStandaloneInputModule>();
 
         // The camera looks along +z at the level.
         GameObject cameraObject = new GameObject("Main Camera");
