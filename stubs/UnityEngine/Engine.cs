@@ -112,7 +112,7 @@ namespace UnityEngine
             foreach (Behaviour b in LiveBehaviours()) if (!b.destroyed) Call(b, message, args);
         }
 
-        /// <summary>Destroys every object and forgets scenes, queues and time (for tests).</summary>
+        /// <summary>Destroys every object and forgets scenes, their listeners, queues and time (for tests).</summary>
         public static void Reset()
         {
             foreach (GameObject go in objects.ToArray())
@@ -121,6 +121,7 @@ namespace UnityEngine
             coroutines.Clear(); invokes.Clear(); destroyQueue.Clear(); loadQueue.Clear();
             loadedScenes.Clear(); sceneNames.Clear(); builders.Clear();
             activeScene = null; building = null;
+            SceneManager.ForgetListeners();
             Time.time = 0f; Time.unscaledTime = 0f; Time.realtimeSinceStartup = 0f;
             Time.deltaTime = 0f; Time.timeScale = 1f; levelLoadTime = 0f;
         }

@@ -221,6 +221,7 @@ namespace UnityEngine
         public static bool isMobilePlatform { get { return platform == RuntimePlatform.Android || platform == RuntimePlatform.IPhonePlayer; } }
         public static bool isPlaying { get { return true; } }
         public static string version { get; set; } = "1.0";
+        public static string identifier { get; set; } = "com.example.seekandfind";
         public static int targetFrameRate { get; set; } = -1;
         public static SystemLanguage systemLanguage { get; set; } = LanguageOf(CultureInfo.CurrentUICulture);
         public static ApplicationInstallMode installMode
