@@ -69,6 +69,9 @@ public class InBetweenInterface : MonoBehaviour
 
     public void RateGame()
     {
+        if (Application.platform == RuntimePlatform.Android)
+            Application.OpenURL("market://details?id=" + Application.identifier);
+        Continue();
     }
 
     public void SendFeedback()
