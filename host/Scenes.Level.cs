@@ -18,7 +18,23 @@ public static partial class Scenes
 
     public static void BuildLevel(string name)
     {
-        // Persistent objects. Every level carries them; a later copy destroys itself in Awake.
+        BuildPersistent();
+        Camera camera = BuildCamera();
+        camera.gameObject.AddComponent<CameraControls>().levelBounds = LevelBounds;
+
+        new GameObject("LevelResources").AddComponent<LevelResources>();
+
+        for (int i = 0; i < TargetPositions.Length; i++)
+        {
+            AddFindable("Target" + (i + 1), TargetPositions[i], i + 1);
+        }
+        BuildFade(camera);
+    }
+
+    /// <summary>Persistent objects. Every scene carries them; a later copy destroys itself in Awake.
+    /// Then the scene's event system.</summary>
+    static void BuildPersistent()
+    {
         new GameObject("Sett").AddComponent<Sett>();
         new GameObject("ApplicationManager").AddComponent<ApplicationManager>();
         new GameObject("LevelManager").AddComponent<LevelManager>();
@@ -28,8 +44,11 @@ public static partial class Scenes
         new GameObject("CustomCursor").AddComponent<CustomCursor>().cursors = CursorStates();
 
         new GameObject("EventSystem").AddComponent<EventSystem>();
+    }
 
-        // The camera looks along +z at the level.
+    /// <summary>The main camera, looking along +z.</summary>
+    static Camera BuildCamera()
+    {
         GameObject cameraObject = new GameObject("Main Camera");
         cameraObject.tag = "MainCamera";
         cameraObject.transform.position = new Vector3(0f, 0f, -10f);
@@ -39,16 +58,12 @@ public static partial class Scenes
         cameraObject.AddComponent<AudioListener>();
         CameraPostProcessing postProcessing = cameraObject.AddComponent<CameraPostProcessing>();
         postProcessing.onRenderImageEffect = cameraObject.AddComponent<OnRenderImageEffect>();
-        cameraObject.AddComponent<CameraControls>().levelBounds = LevelBounds;
+        return camera;
+    }
 
-        new GameObject("LevelResources").AddComponent<LevelResources>();
-
-        for (int i = 0; i < TargetPositions.Length; i++)
-        {
-            AddFindable("Target" + (i + 1), TargetPositions[i], i + 1);
-        }
-
-        // The white fade over everything: the level starts white and fades out.
+    /// <summary>The white fade over everything: the scene starts white and fades out.</summary>
+    static void BuildFade(Camera camera)
+    {
         Canvas fadeCanvas = MakeCanvas("ScreenFade", 100, camera);
         ScreenFade fade = fadeCanvas.gameObject.AddComponent<ScreenFade>();
         fade.image = Stretch("White", fadeCanvas.transform).gameObject.AddComponent<Image>();
