@@ -31,6 +31,9 @@ public abstract class GameTest : IDisposable
         Input.Reset();
         Rewired.ReInput.Reset();
         typeof(SaveGame).GetField("_instance", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, null);
+        typeof(ApplicationManager).GetField("wasInitialized", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, false);
+        ApplicationManager.currentInputType = InputType.MouseAndKeyboard;
+        typeof(SceneManager).GetField("sceneLoaded", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, null);
         I2.Loc.LocalizationManager.Initialize();
     }
 
