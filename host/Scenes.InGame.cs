@@ -209,6 +209,7 @@ public static partial class Scenes
         Row(c, ref n, s, "TogglePostProcessingEffect", "Colour effect", out _);
         s.resetButtonLabel = Row(c, ref n, s, "ToggleResetInterface", "Interface/ResetLevelProgress", out s.resetButton);
         Row(c, ref n, s, "LoadCredits", "Credits", out s.creditsButton);
+        Row(c, ref n, s, "ReportTranslationProblem", "Feedback", out _);
         s.backButton = Btn("Back", c, new Vector2(0f, -400f), new Vector2(300f, 70f), s, "CloseSettings");
 
         // The confirmation: tapping it again resets, "No" backs out.
@@ -216,8 +217,23 @@ public static partial class Scenes
         s.resetAreYouSureLabel = Btn("Yes", s.resetAreYouSure.transform, new Vector2(-160f, 0f), new Vector2(600f, 70f), s, "ResetGame", "Interface/ResetLevelAreYouSure").GetComponentInChildren<Localize>(true);
         s.resetButtonNo = Btn("No", s.resetAreYouSure.transform, new Vector2(330f, 0f), new Vector2(300f, 70f), s, "ToggleResetInterface").gameObject;
 
-        s.languagePanel = Panel("LanguagePanel", panel, Vector2.zero, new Vector2(1000f, 700f));
+        s.languagePanel = Panel("LanguagePanel", panel, Vector2.zero, new Vector2(1200f, 700f));
         s.languagePanelFirstSelected = Btn("Back", s.languagePanel.transform, new Vector2(0f, -300f), new Vector2(300f, 70f), s, "CloseLanguagePanel").gameObject;
+        // A button per language of the source, three to a row; right-to-left names go through the fix.
+        LanguagePickerPanel picker = s.languagePanel.AddComponent<LanguagePickerPanel>();
+        picker.settings = s;
+        picker.grid = UI("Languages", s.languagePanel.transform, new Vector2(0f, 50f), new Vector2(1160f, 500f)).gameObject.AddComponent<GridLayoutGroup>();
+        picker.grid.cellSize = new Vector2(300f, 80f);
+        foreach (string lang in LocalizationManager.GetAllLanguages())
+        {
+            Text label = Btn(lang, picker.grid.transform, Vector2.zero, picker.grid.cellSize, picker, "SetLanguage", lang, lang).GetComponentInChildren<Text>();
+            if (LocalizationManager.GetLanguageCode(lang) == "ar")
+            {
+                ArabicFixForText fix = label.gameObject.AddComponent<ArabicFixForText>();
+                fix.text = label;
+                fix.rawText = "العربية";
+            }
+        }
         return s;
     }
 
