@@ -50,6 +50,8 @@ public class TriggerRotate : TriggerBehaviour
 	{
 		// The range is centred on spriteAngle + 360 - maxAnglesBase and spans ±maxAngles/2.
 		this.currentAngle = MathFloat.ClampAngle(this.currentAngle, 0.5f * -this.maxAngles, 0.5f * this.maxAngles, MathFloat.WrapAngle(this.spriteAngle + (360f - this.maxAnglesBase)));
+		// Into the unwrapped window Update clamps in, so the first drag frame does not jump to a limit.
+		this.currentAngle += 360f * Mathf.Round((this.spriteAngle + 360f - this.maxAnglesBase - this.currentAngle) / 360f);
 		base.transform.rotation = Quaternion.AngleAxis(this.currentAngle, Vector3.forward);
 		this.SetCurrentValueBasedOnRotation();
 		if (this.sendValueOnEnable)
