@@ -19,7 +19,7 @@ public class RandomTrigger : MonoBehaviour
   {
     // The first trigger comes between x and y seconds after load. For example, (1, 10) with
     // Random.value 0.5 gives 5.5 s.
-    nextTriggerTime = minMaxWaitTime.x + Random.value * (minMaxWaitTime.y - minMaxWaitTime.x);
+    nextTriggerTime = Time.time + minMaxWaitTime.x + Random.value * (minMaxWaitTime.y - minMaxWaitTime.x);
   }
 
   void Update()
