@@ -121,6 +121,7 @@ namespace UnityEngine
             coroutines.Clear(); invokes.Clear(); destroyQueue.Clear(); loadQueue.Clear();
             loadedScenes.Clear(); sceneNames.Clear(); builders.Clear();
             activeScene = null; building = null;
+            SceneManager.ForgetListeners();
             Time.time = 0f; Time.unscaledTime = 0f; Time.realtimeSinceStartup = 0f;
             Time.deltaTime = 0f; Time.timeScale = 1f; levelLoadTime = 0f;
         }
