@@ -105,7 +105,7 @@ public class ImageSwapAnimator : ValueBehaviour
         do{
             for (int i = 0; i < frames.Length; i++)
             {
-                int rnd = Random.Range(i, frames.Length-i);
+                int rnd = Random.Range(i, frames.Length);
                 Sprite temp = frames[rnd];
                 frames[rnd] = frames[i];
                 frames[i] = temp;
@@ -121,7 +121,7 @@ public class ImageSwapAnimator : ValueBehaviour
         {
             timer += Time.deltaTime;
         }
-        else if(timer > delay)
+        else
         {
             // Keeps the leftover time instead of zeroing it, so the average frame rate holds.
             timer -= delay;

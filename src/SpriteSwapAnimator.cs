@@ -205,7 +205,7 @@ public class SpriteSwapAnimator : ValueBehaviour
     {
       timer += Time.deltaTime;
     }
-    else if (timer > delay)
+    else
     {
       timer -= delay;
       currentFrame++;
