@@ -46,6 +46,12 @@ public class Character : MonoBehaviour {
 		}
 	}
 
+	void Start () {
+		if (animator != null && animator.enabled) {
+			PlayAnimation(currentAnimation, -1f);
+		}
+	}
+
 	public void PlayAnimation (string stateName) {
 		PlayAnimation(new CharacterAnimation(stateName, GetArmCurveForAnimationName(stateName)), -1f);
 	}

@@ -151,11 +151,12 @@ public class SoundManager : MonoBehaviour
 
     /// <summary>
     /// Mutes the source while the camera is farther from it than its AudioSource's maxDistance,
-    /// and unmutes it when the camera comes back. Only a change is passed on.
+    /// and unmutes it when the camera comes back. Only a change is passed on; a source that
+    /// disregards distance muting is left alone.
     /// </summary>
     public static void CheckDistanceMuteAmbientSource(AmbientSource source)
     {
-        if (source == null)
+        if (source == null || source.disregardDistanceMuting)
         {
             return;
         }
