@@ -123,6 +123,7 @@ namespace UnityEngine
             activeScene = null; building = null;
             Time.time = 0f; Time.unscaledTime = 0f; Time.realtimeSinceStartup = 0f;
             Time.deltaTime = 0f; Time.timeScale = 1f; levelLoadTime = 0f;
+            SceneManager.ClearEvents();
         }
 
         // ---- objects and lifecycle ----
@@ -599,10 +600,12 @@ namespace UnityEngine
                     object value;
                     if (ft == typeof(string)) value = "";
                     else if (ft.IsArray) value = Array.CreateInstance(ft.GetElementType(), 0);
-                    else if (ft.IsAbstract || ft.GetConstructor(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic, null, Type.EmptyTypes, null) == null) continue;
+                    else if (ft.IsAbstract) continue;
                     else
                     {
-                        value = Activator.CreateInstance(ft, true);
+                        // Without a parameterless constructor Unity still makes one, running no initialisers.
+                        value = ft.GetConstructor(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic, null, Type.EmptyTypes, null) != null
+                            ? Activator.CreateInstance(ft, true) : RuntimeHelpers.GetUninitializedObject(ft);
                         if (!(value is IList)) InitSerializedFields(value, ft, depth + 1);
                     }
                     f.SetValue(target, value);

@@ -55,6 +55,7 @@ namespace UnityEngine.SceneManagement
 
         internal static void RaiseSceneLoaded(Scene scene, LoadSceneMode mode) { sceneLoaded?.Invoke(scene, mode); }
         internal static void RaiseSceneUnloaded(Scene scene) { sceneUnloaded?.Invoke(scene); }
+        internal static void ClearEvents() { sceneLoaded = null; sceneUnloaded = null; }
     }
 
     public static class SceneUtility
