@@ -62,7 +62,7 @@ public class WaterWaves : MonoBehaviour
 	void RepositionStoppedWaves()
 	{
 		//swap positions of stopped waves in pairs and restart them
-		for (int i = stoppedWaves.Count - 1; i > 1; i-=2)
+		for (int i = stoppedWaves.Count - 1; i > 0; i-=2)
 		{
 			// The partner is taken from earlier entries in the list.
 			int rInd = Random.Range(0, i - 1);
