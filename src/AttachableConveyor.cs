@@ -30,7 +30,7 @@ public class AttachableConveyor : Attachable
 
         public SortableLoad(Transform obj, bool requireSortGroup)
         {
-            spriteRenderer = obj.GetComponentInChildren<SpriteRenderer>();
+            spriteRenderer = obj.GetComponentInChildren<SpriteRenderer>(true);
             sortingGroup = obj.GetComponent<SortingGroup>();
 
             // Only items with children get a SortingGroup, so the whole hierarchy sorts as one;
@@ -147,8 +147,8 @@ public class AttachableConveyor : Attachable
                 Vector3 nextPosition = load[i].position + dir * (direction * speed * multiplier * Time.deltaTime);
                 // An item whose next step would reach or pass the end is handed over and not moved
                 // this frame.
-                if (((direction > 0 && (!CheckObjectAtEnd(load[i], nextPosition, greenPointWorldSpace, attachableAfterGreen)))) ||
-                    ((direction < 0 && (!CheckObjectAtEnd(load[i], nextPosition, redPointWorldSpace, attachableAfterRed)))))
+                if (((direction * speed > 0 && (!CheckObjectAtEnd(load[i], nextPosition, greenPointWorldSpace, attachableAfterGreen)))) ||
+                    ((direction * speed < 0 && (!CheckObjectAtEnd(load[i], nextPosition, redPointWorldSpace, attachableAfterRed)))))
                 {
                     load[i].position = nextPosition;
 
