@@ -1,4 +1,4 @@
-// Stand-in for the Unity engine: Animator and audio (state only: current state, parameters, play timing; no sound).
+// Stand-in for the Unity engine: Animator and audio (state only: current state, play timing; no sound).
 using System;
 using System.Collections.Generic;
 using UnityEngine.Audio;
@@ -12,7 +12,6 @@ namespace UnityEngine
     {
         public AnimationClip[] animationClips = new AnimationClip[0];
 
-        public RuntimeAnimatorController() { }
         // Host-facing: a controller whose states are these clips (the first is the default state).
         public RuntimeAnimatorController(string name, params AnimationClip[] clips)
         {
@@ -24,9 +23,7 @@ namespace UnityEngine
     public class AnimationClip : Object
     {
         public float length { get; set; }
-        public float frameRate { get; set; } = 60f;
 
-        public AnimationClip() { }
         // Host-facing: a blank clip of that name and length in seconds.
         public AnimationClip(string name, float length)
         {
@@ -61,7 +58,6 @@ namespace UnityEngine
 
         [NonSerialized] string state;
         [NonSerialized] float stateNormalizedTime;
-        [NonSerialized] Dictionary<string, object> parameterValues;
 
         public RuntimeAnimatorController runtimeAnimatorController
         {
@@ -137,24 +133,6 @@ namespace UnityEngine
             };
         }
 
-        Dictionary<string, object> parameters { get { return parameterValues ?? (parameterValues = new Dictionary<string, object>()); } }
-
-        // Parameters are kept for reading back; there are no transitions to drive.
-        public void SetBool(string name, bool value) { parameters[name] = value; }
-        public bool GetBool(string name) { return Get(name, false); }
-        public void SetFloat(string name, float value) { parameters[name] = value; }
-        public float GetFloat(string name) { return Get(name, 0f); }
-        public void SetInteger(string name, int value) { parameters[name] = value; }
-        public int GetInteger(string name) { return Get(name, 0); }
-        public void SetTrigger(string name) { parameters[name] = true; }
-        public void ResetTrigger(string name) { parameters[name] = false; }
-
-        T Get<T>(string name, T fallback)
-        {
-            object value;
-            return parameters.TryGetValue(name, out value) && value is T ? (T)value : fallback;
-        }
-
         // The current state advances with game time each frame while the Animator is enabled.
         void Update() { Update(Time.deltaTime); }
 
@@ -192,8 +170,6 @@ namespace UnityEngine
 
     public sealed class AudioListener : Behaviour
     {
-        public static float volume = 1f;
-        public static bool pause;
     }
 
     // Plays for the clip's length (divided by |pitch|) in game time; loops never end.
@@ -204,19 +180,14 @@ namespace UnityEngine
         [SerializeField] float sourcePitch = 1f;
         public bool loop;
         public bool playOnAwake = true;
-        public bool mute;
         public float spatialBlend;
         public int priority = 128;
-        public float minDistance = 1f;
         public float maxDistance = 500f;
         public AudioMixerGroup outputAudioMixerGroup;
 
         [NonSerialized] bool playing, paused;
         [NonSerialized] float anchorTime, anchorClipTime, pausedClipTime, startAt;
-        [NonSerialized] float oneShotEnd, oneShotLeft;
-
-        // Host-facing: the clip of the last PlayOneShot.
-        [NonSerialized] public AudioClip lastOneShotClip;
+        [NonSerialized] float oneShotEnd;
 
         public float volume { get { return sourceVolume; } set { sourceVolume = Mathf.Clamp(value, 0f, 1f); } }
 
@@ -284,23 +255,6 @@ namespace UnityEngine
             startAt = 0f;
         }
 
-        public void PlayOneShot(AudioClip clip, float volumeScale = 1f)
-        {
-            if (clip == null)
-            {
-                Debug.LogError("PlayOneShot was called with a null AudioClip.");
-                return;
-            }
-            if (!isActiveAndEnabled)
-            {
-                Debug.LogWarning("Can not play a disabled audio source");
-                return;
-            }
-            lastOneShotClip = clip;
-            float end = Time.time + (sourcePitch != 0f ? clip.length / Mathf.Abs(sourcePitch) : 0f);
-            if (end > oneShotEnd) oneShotEnd = end;
-        }
-
         public void Stop()
         {
             playing = false;
@@ -309,38 +263,8 @@ namespace UnityEngine
             oneShotEnd = 0f;
         }
 
-        public void Pause()
-        {
-            if (paused) return;
-            pausedClipTime = RawClipTime;
-            oneShotLeft = Mathf.Max(0f, oneShotEnd - Time.time);
-            paused = true;
-        }
-
-        public void UnPause()
-        {
-            if (!paused) return;
-            paused = false;
-            anchorClipTime = pausedClipTime;
-            anchorTime = Time.time;
-            oneShotEnd = Time.time + oneShotLeft;
-        }
-
         void OnEnable() { if (playOnAwake) StartPlaying(); }
         void OnDisable() { Stop(); }
-
-        // A temporary object plays the clip and is destroyed when it ends.
-        public static void PlayClipAtPoint(AudioClip clip, Vector3 position, float volume = 1f)
-        {
-            GameObject go = new GameObject("One shot audio");
-            go.transform.position = position;
-            AudioSource source = go.AddComponent<AudioSource>();
-            source.clip = clip;
-            source.spatialBlend = 1f;
-            source.volume = volume;
-            source.Play();
-            if (clip != null) Destroy(go, clip.length * (Time.timeScale < 0.01f ? 0.01f : Time.timeScale));
-        }
     }
 }
 
@@ -348,7 +272,6 @@ namespace UnityEngine.Audio
 {
     public class AudioMixer : Object
     {
-        readonly Dictionary<string, float> parameters = new Dictionary<string, float>();
         readonly List<AudioMixerGroup> groups = new List<AudioMixerGroup>();
 
         // Host-facing: a mixer holding groups of these names.
@@ -357,9 +280,6 @@ namespace UnityEngine.Audio
             this.name = name;
             foreach (string groupName in groupNames) groups.Add(new AudioMixerGroup { name = groupName, audioMixer = this });
         }
-
-        public bool SetFloat(string name, float value) { parameters[name] = value; return true; }
-        public bool GetFloat(string name, out float value) { return parameters.TryGetValue(name, out value); }
 
         public AudioMixerGroup[] FindMatchingGroups(string subPath)
         {

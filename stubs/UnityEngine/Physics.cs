@@ -23,8 +23,6 @@ namespace UnityEngine
             Vector3 local = transform.InverseTransformPoint(new Vector3(point.x, point.y, transform.position.z));
             return ContainsLocal(new Vector2(local.x, local.y));
         }
-
-        public virtual Bounds bounds { get { return new Bounds(transform.TransformPoint(offset), Vector3.zero); } }
     }
 
     public class BoxCollider2D : Collider2D
@@ -34,21 +32,6 @@ namespace UnityEngine
         internal override bool ContainsLocal(Vector2 local)
         {
             return Mathf.Abs(local.x - offset.x) <= Mathf.Abs(size.x) / 2f && Mathf.Abs(local.y - offset.y) <= Mathf.Abs(size.y) / 2f;
-        }
-
-        // World AABB of the rotated, scaled rectangle.
-        public override Bounds bounds
-        {
-            get
-            {
-                Bounds world = new Bounds(transform.TransformPoint(offset), Vector3.zero);
-                for (int i = 0; i < 4; i++)
-                {
-                    Vector2 corner = new Vector2(offset.x + ((i & 1) == 0 ? -size.x : size.x) / 2f, offset.y + ((i & 2) == 0 ? -size.y : size.y) / 2f);
-                    world.Encapsulate(transform.TransformPoint(corner));
-                }
-                return world;
-            }
         }
     }
 
@@ -62,8 +45,6 @@ namespace UnityEngine
         public Transform transform { get { return collider != null ? collider.transform : null; } }
         public Vector2 point { get; internal set; }
         public float distance { get; internal set; }
-
-        public static implicit operator bool(RaycastHit2D hit) { return hit.collider != null; }
     }
 
     public static class Physics2D

@@ -38,15 +38,12 @@ namespace UnityEngine
         public Vector2 position { get; set; }
         public Vector2 deltaPosition { get; set; }
         public TouchPhase phase { get; set; }
-        public int tapCount { get; set; }
-        public float deltaTime { get; set; }
     }
 
     // State comes from the host (Set* methods); the engine calls EndFrame after every frame.
     public static class Input
     {
         static readonly HashSet<KeyCode> held = new HashSet<KeyCode>(), down = new HashSet<KeyCode>(), up = new HashSet<KeyCode>();
-        static readonly Dictionary<string, float> axes = new Dictionary<string, float>();
         static Touch[] touchList = new Touch[0];
         static bool mouseFromTouch;
 
@@ -62,13 +59,9 @@ namespace UnityEngine
         public static bool GetMouseButtonDown(int button) { return down.Contains(KeyCode.Mouse0 + button); }
         public static bool GetMouseButtonUp(int button) { return up.Contains(KeyCode.Mouse0 + button); }
         public static bool anyKey { get { return held.Count > 0; } }
-        public static bool anyKeyDown { get { return down.Count > 0; } }
-        public static float GetAxis(string axisName) { float v; return axes.TryGetValue(axisName, out v) ? v : 0f; }
-        public static float GetAxisRaw(string axisName) { return GetAxis(axisName); }
 
         public static int touchCount { get { return touchList.Length; } }
         public static Touch GetTouch(int index) { return touchList[index]; }
-        public static Touch[] touches { get { return (Touch[])touchList.Clone(); } }
 
         // ---- host-facing ----
         public static void SetMousePosition(Vector3 position) { mousePosition = position; }
@@ -83,7 +76,6 @@ namespace UnityEngine
         }
 
         public static void SetScroll(Vector2 delta) { mouseScrollDelta = delta; }
-        public static void SetAxis(string axisName, float value) { axes[axisName] = value; }
 
         // Replaces this frame's touches. With simulateMouseWithTouches the first touch drives mouse button 0.
         public static void SetTouches(params Touch[] list)
@@ -99,7 +91,7 @@ namespace UnityEngine
         // Clears everything (for tests that share the process).
         public static void Reset()
         {
-            held.Clear(); down.Clear(); up.Clear(); axes.Clear();
+            held.Clear(); down.Clear(); up.Clear();
             touchList = new Touch[0]; mouseFromTouch = false;
             mousePosition = Vector3.zero; mouseScrollDelta = Vector2.zero;
         }
@@ -308,13 +300,11 @@ namespace UnityEngine
 
         public static void Log(object message) { Write(LogType.Log, message); }
         public static void Log(object message, Object context) { Write(LogType.Log, message); }
-        public static void LogFormat(string format, params object[] args) { Write(LogType.Log, string.Format(format, args)); }
         public static void LogWarning(object message) { Write(LogType.Warning, message); }
         public static void LogWarning(object message, Object context) { Write(LogType.Warning, message); }
         public static void LogError(object message) { Write(LogType.Error, message); }
         public static void LogError(object message, Object context) { Write(LogType.Error, message); }
         public static void LogException(Exception exception) { Write(LogType.Exception, exception); }
-        public static void LogException(Exception exception, Object context) { Write(LogType.Exception, exception); }
     }
 
     public enum CursorMode { Auto = 0, ForceSoftware = 1 }

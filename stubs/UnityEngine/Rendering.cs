@@ -54,7 +54,6 @@ namespace UnityEngine
             }
             set { aspectOverride = value; }
         }
-        public void ResetAspect() { aspectOverride = -1f; }
 
         // Half extents of the view in world units.
         float HalfHeight { get { return orthographicSize; } }
@@ -198,32 +197,10 @@ namespace UnityEngine
     {
         static List<string> names = new List<string> { "Default", "Interface" };
 
-        // Host-facing: replaces the project's sorting layers (front-most last); ids are indices.
-        public static void SetLayers(params string[] layerNames)
-        {
-            names = new List<string>(layerNames);
-            if (names.Count == 0 || names[0] != "Default") names.Insert(0, "Default");
-        }
-
-        public int id { get; private set; }
-        public string name { get { return IDToName(id); } }
-        public int value { get { return id; } }
-
-        public static SortingLayer[] layers
-        {
-            get
-            {
-                SortingLayer[] result = new SortingLayer[names.Count];
-                for (int i = 0; i < result.Length; i++) result[i] = new SortingLayer { id = i };
-                return result;
-            }
-        }
-
         // Unknown names fall back to the Default layer.
         public static int NameToID(string name) { int i = names.IndexOf(name); return i < 0 ? 0 : i; }
         public static string IDToName(int id) { return IsValid(id) ? names[id] : ""; }
         public static bool IsValid(int id) { return id >= 0 && id < names.Count; }
-        public static int GetLayerValueFromID(int id) { return IsValid(id) ? id : 0; }
     }
 
     public sealed class Sprite : Object
@@ -326,20 +303,9 @@ namespace UnityEngine
             name = shader != null ? shader.name : "";
         }
 
-        public Material(Material source)
-        {
-            shader = source.shader;
-            name = source.name;
-            foreach (KeyValuePair<string, object> pair in source.properties) properties[pair.Key] = pair.Value;
-        }
-
-        public Color color { get { return GetColor("_Color"); } set { SetColor("_Color", value); } }
-
-        public bool HasProperty(string name) { return properties.ContainsKey(name); }
         public void SetFloat(string name, float value) { properties[name] = value; }
         public float GetFloat(string name) { return Get(name, 0f); }
         public void SetColor(string name, Color value) { properties[name] = value; }
-        public Color GetColor(string name) { return Get(name, new Color(0f, 0f, 0f, 0f)); }
 
         T Get<T>(string name, T fallback)
         {
@@ -354,12 +320,6 @@ namespace UnityEngine
         public static Material lastBlitMaterial;
         public static int blitCount;
 
-        public static void Blit(Texture source, RenderTexture dest)
-        {
-            lastBlitMaterial = null;
-            blitCount++;
-        }
-
         public static void Blit(Texture source, RenderTexture dest, Material mat)
         {
             lastBlitMaterial = mat;
@@ -370,9 +330,6 @@ namespace UnityEngine
     public sealed class TextMesh : Component
     {
         public string text = "";
-        public Color color = Color.white;
-        public int fontSize;
-        public float characterSize = 1f;
     }
 }
 
@@ -380,19 +337,8 @@ namespace UnityEngine.Rendering
 {
     public sealed class SortingGroup : Behaviour
     {
-        [SerializeField] int layerId;
         [SerializeField] int order;
         public int sortingOrder { get { return order; } set { order = value; } }
-        public int sortingLayerID
-        {
-            get { return layerId; }
-            set { layerId = SortingLayer.IsValid(value) ? value : 0; }
-        }
-        public string sortingLayerName
-        {
-            get { return SortingLayer.IDToName(layerId); }
-            set { layerId = SortingLayer.NameToID(value); }
-        }
     }
 }
 
@@ -400,7 +346,5 @@ namespace UnityEngine
 {
     public class TextAsset : Object
     {
-        public string text { get; private set; }
-        public TextAsset(string text) { this.text = text; }
     }
 }
