@@ -27,23 +27,11 @@ namespace I2.Loc
         public static string CurrentLanguage
         {
             get { InitializeIfNeeded(); return mCurrentLanguage; }
-            set
-            {
-                InitializeIfNeeded();
-                if (Sources[0].GetLanguageIndex(value) >= 0 && value != mCurrentLanguage)
-                    SetLanguageAndCode(value, GetLanguageCode(value));
-            }
         }
 
         public static string CurrentLanguageCode
         {
             get { InitializeIfNeeded(); return mLanguageCode; }
-            set
-            {
-                InitializeIfNeeded();
-                int i = Sources[0].GetLanguageIndexFromCode(value);
-                if (i >= 0 && value != mLanguageCode) SetLanguageAndCode(Sources[0].mLanguages[i].Name, value);
-            }
         }
 
         public static void InitializeIfNeeded()
@@ -241,7 +229,6 @@ namespace I2.Loc
         public string Term
         {
             get { return mTerm; }
-            set { SetTerm(value); }
         }
 
         void Awake() { LocalizationManager.localizers.Add(this); }
@@ -308,9 +295,7 @@ namespace I2.Loc
 
         public static void SetSetting_String(string key, string value) { Storage.SetSetting_String(key, value); }
         public static string GetSetting_String(string key, string defaultValue) { return Storage.GetSetting_String(key, defaultValue); }
-        public static void DeleteSetting(string key) { Storage.DeleteSetting(key); }
         public static void ForceSaveSettings() { Storage.ForceSaveSettings(); }
-        public static bool HasSetting(string key) { return Storage.HasSetting(key); }
     }
 
     public static class RTLFixer

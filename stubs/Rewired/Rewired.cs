@@ -8,7 +8,7 @@ using UnityEngine;
 
 namespace Rewired
 {
-    public enum ControllerType { Keyboard = 0, Mouse = 1, Joystick = 2, Custom = 20 }
+    public enum ControllerType { Keyboard = 0, Mouse = 1, Joystick = 2 }
 
     public delegate void ActiveControllerChangedDelegate(Controller controller);
 
@@ -149,7 +149,7 @@ namespace Rewired
 
     public sealed class PlayerHelper
     {
-        readonly List<Player> list = new List<Player> { new Player(0, "Player0") };
+        readonly List<Player> list = new List<Player> { new Player() };
 
         public Player GetPlayer(int playerId)
         {
@@ -160,10 +160,7 @@ namespace Rewired
     // Every player reads the whole map from all controllers; the game uses player 0 only.
     public class Player
     {
-        public readonly int id;
-        public readonly string name;
-
-        internal Player(int id, string name) { this.id = id; this.name = name; }
+        internal Player() { }
 
         public bool GetButton(string actionName) { return ReInput.Action(actionName).held; }
         public bool GetButtonDown(string actionName) { var a = ReInput.Action(actionName); return a.held && !a.wasHeld; }
@@ -220,15 +217,8 @@ namespace Rewired
 
         internal Joystick(int id, string name) : base(id, name, ControllerType.Joystick) { }
 
-        public int buttonCount { get { return buttons.Length; } }
-        public int axisCount { get { return axes.Length; } }
-
         // -1 when the joystick has no element of that name.
-        public static int ButtonIndex(string name) { return Array.FindIndex(ReInput.joystickButtonNames, n => string.Equals(n, name, StringComparison.OrdinalIgnoreCase)); }
         public static int AxisIndex(string name) { return Array.FindIndex(ReInput.joystickAxisNames, n => string.Equals(n, name, StringComparison.OrdinalIgnoreCase)); }
-
-        public bool GetButton(int index) { return buttons[index]; }
-        public float GetAxis(int index) { return axes[index]; }
 
         public void SetButton(string buttonName, bool pressed) { SetButton(ReInput.Index(ReInput.joystickButtonNames, buttonName), pressed); }
         public void SetButton(int index, bool pressed)
@@ -261,7 +251,6 @@ namespace Rewired
 
         internal ControllerHelper() { lastActive = lastKeyboardOrMouse = Mouse; }
 
-        public int joystickCount { get { return joysticks.Count; } }
         public IList<Joystick> Joysticks { get { return joysticks.AsReadOnly(); } }
 
         public int GetControllerCount(ControllerType type) { return GetControllers(type).Length; }
@@ -290,12 +279,6 @@ namespace Rewired
             Joystick joystick = new Joystick(id, name);
             joysticks.Add(joystick);
             return joystick;
-        }
-
-        public void UnplugJoystick(Joystick joystick)
-        {
-            joysticks.Remove(joystick);
-            if (lastActive == joystick) fallBack = true;
         }
 
         internal void SetActive(Controller controller)

@@ -26,7 +26,6 @@ namespace Rewired.Integration.UnityUI
                 move.moveDir = player.GetAxisRaw(verticalAxis) > 0f ? MoveDirection.Up : MoveDirection.Down;
             if (move.moveDir != MoveDirection.None)
             {
-                move.moveVector = new Vector2(player.GetAxisRaw(horizontalAxis), player.GetAxisRaw(verticalAxis));
                 ExecuteEvents.Execute(system.currentSelectedGameObject, move, ExecuteEvents.moveHandler);
             }
             if (player.GetButtonDown(submitButton) && system.currentSelectedGameObject != null)

@@ -10,12 +10,6 @@ namespace Steamworks
 
         public static bool SetAchievement(string pchName) { achievements.Add(pchName); return true; }
 
-        public static bool GetAchievement(string pchName, out bool pbAchieved)
-        {
-            pbAchieved = achievements.Contains(pchName);
-            return true;
-        }
-
         // Sends what was set to the service.
         public static bool StoreStats()
         {

@@ -35,7 +35,6 @@ namespace UnityEngine
         public static void Destroy(Object obj) { Destroy(obj, 0f); }
         public static void Destroy(Object obj, float t) { if (!IsNull(obj)) Engine.DestroyLater(obj, t); }
         public static void DestroyImmediate(Object obj) { if (!IsNull(obj)) Engine.DestroyNow(obj); }
-        public static void DestroyImmediate(Object obj, bool allowDestroyingAssets) { DestroyImmediate(obj); }
 
         public static void DontDestroyOnLoad(Object target)
         {
@@ -53,10 +52,6 @@ namespace UnityEngine
         {
             return (T)Engine.Clone(original, null, false, position, rotation);
         }
-        public static T Instantiate<T>(T original, Vector3 position, Quaternion rotation, Transform parent) where T : Object
-        {
-            return (T)Engine.Clone(original, parent, false, position, rotation);
-        }
 
         public static T FindObjectOfType<T>() where T : Object { return (T)FindObjectOfType(typeof(T)); }
         public static T[] FindObjectsOfType<T>() where T : Object
@@ -70,7 +65,6 @@ namespace UnityEngine
             foreach (Object o in Engine.FindAll(type)) return o;
             return null;
         }
-        public static Object[] FindObjectsOfType(Type type) { return new List<Object>(Engine.FindAll(type)).ToArray(); }
     }
 
     public sealed class GameObject : Object
@@ -83,7 +77,6 @@ namespace UnityEngine
         public int layer;
         public string tag = "Untagged";
 
-        public GameObject() : this("New Game Object") { }
         public GameObject(string name, params Type[] components)
         {
             this.name = name;
@@ -94,7 +87,6 @@ namespace UnityEngine
         }
 
         public Transform transform { get { return transformComponent; } }
-        public GameObject gameObject { get { return this; } }
         public Scene scene { get { return new Scene(sceneData); } }
         public bool activeSelf { get { return activeFlag; } }
         public bool activeInHierarchy
@@ -160,7 +152,6 @@ namespace UnityEngine
             foreach (Component c in components) if (!c.destroyed && type.IsInstanceOfType(c)) return c;
             return null;
         }
-        public bool TryGetComponent<T>(out T component) { component = GetComponent<T>(); return component != null; }
         public T[] GetComponents<T>()
         {
             List<T> list = new List<T>();
@@ -207,11 +198,7 @@ namespace UnityEngine
             get { return gameObjectRef != null ? gameObjectRef.name : base.name; }
             set { if (gameObjectRef != null) gameObjectRef.name = value; else base.name = value; }
         }
-        public string tag { get { return gameObject.tag; } set { gameObject.tag = value; } }
-        public bool CompareTag(string t) { return gameObject.tag == t; }
         public T GetComponent<T>() { return gameObject.GetComponent<T>(); }
-        public Component GetComponent(Type type) { return gameObject.GetComponent(type); }
-        public bool TryGetComponent<T>(out T component) { return gameObject.TryGetComponent(out component); }
         public T[] GetComponents<T>() { return gameObject.GetComponents<T>(); }
         public T GetComponentInChildren<T>() { return gameObject.GetComponentInChildren<T>(false); }
         public T GetComponentInChildren<T>(bool includeInactive) { return gameObject.GetComponentInChildren<T>(includeInactive); }
@@ -245,16 +232,8 @@ namespace UnityEngine
         {
             return StartCoroutine((IEnumerator)Engine.FindMethod(GetType(), methodName, 0).Invoke(this, null));
         }
-        public void StopCoroutine(Coroutine routine) { Engine.StopCoroutines(this, c => c == routine); }
-        public void StopCoroutine(IEnumerator routine) { Engine.StopCoroutines(this, c => c.routine == routine); }
-        public void StopCoroutine(string methodName) { Engine.StopCoroutines(this, c => c.methodName == methodName); }
         public void StopAllCoroutines() { Engine.StopCoroutines(this, c => true); }
         public void Invoke(string methodName, float time) { Engine.AddInvoke(this, methodName, time, -1f); }
-        public void InvokeRepeating(string methodName, float time, float repeatRate) { Engine.AddInvoke(this, methodName, time, repeatRate); }
-        public void CancelInvoke() { Engine.CancelInvoke(this, null); }
-        public void CancelInvoke(string methodName) { Engine.CancelInvoke(this, methodName); }
-        public bool IsInvoking(string methodName) { return Engine.IsInvoking(this, methodName); }
-        public static void print(object message) { Debug.Log(message); }
     }
 
     public class Transform : Component, IEnumerable
@@ -277,7 +256,7 @@ namespace UnityEngine
         public Vector3 localPosition { get { return localPos; } set { localPos = value; } }
         public Quaternion localRotation { get { return localRot; } set { localRot = value; } }
         public Vector3 localScale { get { return localScl; } set { localScl = value; } }
-        public Vector3 localEulerAngles { get { return localRot.eulerAngles; } set { localRot = Quaternion.Euler(value); } }
+        public Vector3 localEulerAngles { set { localRot = Quaternion.Euler(value); } }
         public Vector3 position
         {
             get { return parentTransform == null ? localPos : parentTransform.TransformPoint(localPos); }
@@ -288,10 +267,9 @@ namespace UnityEngine
             get { return parentTransform == null ? localRot : parentTransform.rotation * localRot; }
             set { localRot = parentTransform == null ? value : Quaternion.Inverse(parentTransform.rotation) * value; }
         }
-        public Vector3 eulerAngles { get { return rotation.eulerAngles; } set { rotation = Quaternion.Euler(value); } }
+        public Vector3 eulerAngles { get { return rotation.eulerAngles; } }
         public Vector3 lossyScale { get { return parentTransform == null ? localScl : Vector3.Scale(parentTransform.lossyScale, localScl); } }
         public Vector3 right { get { return rotation * Vector3.right; } }
-        public Vector3 up { get { return rotation * Vector3.up; } }
         public Vector3 forward { get { return rotation * Vector3.forward; } }
 
         public Vector3 TransformPoint(Vector3 p)
@@ -313,11 +291,6 @@ namespace UnityEngine
         public void Translate(Vector3 translation, Space relativeTo)
         {
             position += relativeTo == Space.World ? translation : TransformDirection(translation);
-        }
-        public void Rotate(Vector3 eulers, Space relativeTo = Space.Self)
-        {
-            Quaternion q = Quaternion.Euler(eulers);
-            if (relativeTo == Space.Self) localRot = localRot * q; else rotation = q * rotation;
         }
         public void Rotate(Vector3 axis, float angle, Space relativeTo = Space.Self)
         {
@@ -370,60 +343,27 @@ namespace UnityEngine
             s.Remove(this);
             s.Insert(Math.Max(0, Math.Min(index, s.Count)), this);
         }
-        public void SetAsFirstSibling() { SetSiblingIndex(0); }
         public void SetAsLastSibling() { SetSiblingIndex(int.MaxValue); }
         public IEnumerator GetEnumerator() { return new List<Transform>(children).GetEnumerator(); }
     }
 
-    public class YieldInstruction { }
-
-    public sealed class Coroutine : YieldInstruction
+    public sealed class Coroutine
     {
         internal MonoBehaviour owner;
         internal IEnumerator routine;
-        internal string methodName;
         internal bool done;
         internal object waitFor;
         internal int resumeFrame;
         internal float resumeTime;
     }
 
-    public class WaitForSeconds : YieldInstruction
+    public class WaitForSeconds
     {
         internal float seconds;
         public WaitForSeconds(float seconds) { this.seconds = seconds; }
     }
 
-    public class WaitForEndOfFrame : YieldInstruction { }
-
-    public abstract class CustomYieldInstruction : IEnumerator
-    {
-        public abstract bool keepWaiting { get; }
-        public object Current { get { return null; } }
-        public bool MoveNext() { return keepWaiting; }
-        public void Reset() { }
-    }
-
-    public sealed class WaitForSecondsRealtime : CustomYieldInstruction
-    {
-        readonly float until;
-        public WaitForSecondsRealtime(float time) { until = Time.realtimeSinceStartup + time; }
-        public override bool keepWaiting { get { return Time.realtimeSinceStartup < until; } }
-    }
-
-    public sealed class WaitUntil : CustomYieldInstruction
-    {
-        readonly Func<bool> predicate;
-        public WaitUntil(Func<bool> predicate) { this.predicate = predicate; }
-        public override bool keepWaiting { get { return !predicate(); } }
-    }
-
-    public sealed class WaitWhile : CustomYieldInstruction
-    {
-        readonly Func<bool> predicate;
-        public WaitWhile(Func<bool> predicate) { this.predicate = predicate; }
-        public override bool keepWaiting { get { return predicate(); } }
-    }
+    public class WaitForEndOfFrame { }
 
     public static class Time
     {
@@ -435,7 +375,5 @@ namespace UnityEngine
         public static float timeSinceLevelLoad { get { return time - Engine.levelLoadTime; } }
         public static int frameCount { get; internal set; }
         public static float timeScale = 1f;
-        public static float fixedDeltaTime = 0.02f;
-        public static float smoothDeltaTime { get { return deltaTime; } }
     }
 }

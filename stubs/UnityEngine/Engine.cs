@@ -15,7 +15,6 @@ namespace UnityEngine
         internal sealed class SceneData
         {
             public string name;
-            public int buildIndex = -1;
             public int handle;
             public bool isLoaded = true;
         }
@@ -31,8 +30,6 @@ namespace UnityEngine
         {
             public string name;
             public LoadSceneMode mode;
-            public AsyncOperation operation;
-            public bool unload;
         }
 
         static readonly List<string> sceneNames = new List<string>();
@@ -62,8 +59,6 @@ namespace UnityEngine
             if (!builders.ContainsKey(name)) sceneNames.Add(name);
             builders[name] = builder;
         }
-
-        public static IList<string> SceneNames { get { return sceneNames.AsReadOnly(); } }
 
         /// <summary>Makes a prefab: a GameObject outside any scene that never gets lifecycle calls.
         /// Children are parented to it before their components are added.</summary>
@@ -335,17 +330,10 @@ namespace UnityEngine
                 Debug.LogError("Coroutine couldn't be started because the game object '" + owner.name + "' is inactive!");
                 return null;
             }
-            Coroutine c = new Coroutine { owner = owner, routine = routine, methodName = RoutineName(routine) };
+            Coroutine c = new Coroutine { owner = owner, routine = routine };
             coroutines.Add(c);
             Step(c);
             return c;
-        }
-
-        static string RoutineName(IEnumerator routine)
-        {
-            string n = routine.GetType().Name;
-            int open = n.IndexOf('<'), close = n.IndexOf('>');
-            return open >= 0 && close > open ? n.Substring(open + 1, close - open - 1) : n;
         }
 
         static void Step(Coroutine c)
@@ -363,7 +351,7 @@ namespace UnityEngine
             c.waitFor = y;
             c.resumeFrame = Time.frameCount + 1;
             if (y is WaitForSeconds w) c.resumeTime = Time.time + w.seconds;
-            else if (y is IEnumerator nested && !(y is CustomYieldInstruction)) c.waitFor = StartCoroutine(c.owner, nested);
+            else if (y is IEnumerator nested) c.waitFor = StartCoroutine(c.owner, nested);
         }
 
         static bool Ready(Coroutine c, bool endOfFrame)
@@ -373,8 +361,6 @@ namespace UnityEngine
             if (endOfFrame) return false;
             if (y is WaitForSeconds) return Time.time >= c.resumeTime && Time.frameCount >= c.resumeFrame;
             if (y is Coroutine nested) return nested.done;
-            if (y is CustomYieldInstruction custom) return !custom.keepWaiting;
-            if (y is AsyncOperation op) return op.isDone;
             return Time.frameCount >= c.resumeFrame;
         }
 
@@ -397,16 +383,6 @@ namespace UnityEngine
         internal static void AddInvoke(MonoBehaviour owner, string method, float time, float repeat)
         {
             invokes.Add(new InvokeEntry { owner = owner, method = method, time = Time.time + time, repeat = repeat });
-        }
-
-        internal static void CancelInvoke(MonoBehaviour owner, string method)
-        {
-            invokes.RemoveAll(i => i.owner == (object)owner && (method == null || i.method == method));
-        }
-
-        internal static bool IsInvoking(MonoBehaviour owner, string method)
-        {
-            return invokes.Exists(i => i.owner == (object)owner && i.method == method);
         }
 
         static void RunInvokes()
@@ -438,23 +414,9 @@ namespace UnityEngine
             return sceneNames.IndexOf(n);
         }
 
-        internal static string SceneNameAt(int buildIndex)
+        internal static void QueueLoad(string name, LoadSceneMode mode)
         {
-            return buildIndex >= 0 && buildIndex < sceneNames.Count ? sceneNames[buildIndex] : null;
-        }
-
-        internal static AsyncOperation QueueLoad(string name, LoadSceneMode mode)
-        {
-            AsyncOperation op = new AsyncOperation();
-            loadQueue.Add(new LoadRequest { name = name, mode = mode, operation = op });
-            return op;
-        }
-
-        internal static AsyncOperation QueueUnload(string name)
-        {
-            AsyncOperation op = new AsyncOperation();
-            loadQueue.Add(new LoadRequest { name = name, operation = op, unload = true });
-            return op;
+            loadQueue.Add(new LoadRequest { name = name, mode = mode });
         }
 
         static void ProcessLoads()
@@ -463,13 +425,6 @@ namespace UnityEngine
             {
                 LoadRequest request = loadQueue[0];
                 loadQueue.RemoveAt(0);
-                if (request.unload)
-                {
-                    SceneData s = loadedScenes.Find(x => x.name == request.name);
-                    if (s != null) Unload(s);
-                    request.operation.Finish();
-                    continue;
-                }
                 if (!builders.TryGetValue(request.name, out Action builder))
                 {
                     Debug.LogError("Scene '" + request.name + "' couldn't be loaded because it has not been added to the build settings or the AssetBundle has not been loaded.");
@@ -480,11 +435,10 @@ namespace UnityEngine
                     foreach (SceneData s in loadedScenes.ToArray()) Unload(s);
                     levelLoadTime = Time.time;
                 }
-                SceneData scene = new SceneData { name = request.name, buildIndex = sceneNames.IndexOf(request.name), handle = ++nextSceneHandle };
+                SceneData scene = new SceneData { name = request.name, handle = ++nextSceneHandle };
                 loadedScenes.Add(scene);
                 if (request.mode == LoadSceneMode.Single || activeScene == null) activeScene = scene;
                 Build(scene, builder);
-                request.operation.Finish();
                 SceneManager.RaiseSceneLoaded(new Scene(scene), request.mode);
             }
         }
@@ -509,7 +463,6 @@ namespace UnityEngine
             scene.isLoaded = false;
             loadedScenes.Remove(scene);
             if (activeScene == scene) activeScene = loadedScenes.Count > 0 ? loadedScenes[0] : null;
-            SceneManager.RaiseSceneUnloaded(new Scene(scene));
         }
 
         // ---- Instantiate ----
@@ -683,14 +636,5 @@ namespace UnityEngine
             CopyFields(value, result, t, map, false);
             return result;
         }
-    }
-
-    public class AsyncOperation : YieldInstruction
-    {
-        public bool isDone { get; private set; }
-        public float progress { get { return isDone ? 1f : 0f; } }
-        public bool allowSceneActivation = true;
-        public event Action<AsyncOperation> completed;
-        internal void Finish() { isDone = true; completed?.Invoke(this); }
     }
 }

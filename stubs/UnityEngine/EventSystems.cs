@@ -24,43 +24,31 @@ namespace UnityEngine.EventSystems
         public virtual bool IsActive() { return isActiveAndEnabled; }
     }
 
-    public abstract class AbstractEventData
-    {
-        protected bool m_Used;
-        public virtual bool used { get { return m_Used; } }
-        public virtual void Use() { m_Used = true; }
-        public virtual void Reset() { m_Used = false; }
-    }
-
-    public class BaseEventData : AbstractEventData
+    public class BaseEventData
     {
         readonly EventSystem m_EventSystem;
         public BaseEventData(EventSystem eventSystem) { m_EventSystem = eventSystem; }
 
         public GameObject selectedObject
         {
-            get { return m_EventSystem != null ? m_EventSystem.currentSelectedGameObject : null; }
             set { if (m_EventSystem != null) m_EventSystem.SetSelectedGameObject(value, this); }
         }
     }
 
     public class AxisEventData : BaseEventData
     {
-        public Vector2 moveVector;
         public MoveDirection moveDir;
         public AxisEventData(EventSystem eventSystem) : base(eventSystem) { moveDir = MoveDirection.None; }
     }
 
     public class PointerEventData : BaseEventData
     {
-        public enum InputButton { Left, Right, Middle }
+        public enum InputButton { Left }
 
-        public GameObject pointerEnter, pointerPress, rawPointerPress, pointerDrag;
-        public RaycastResult pointerCurrentRaycast, pointerPressRaycast;
+        public GameObject pointerEnter, pointerPress, pointerDrag;
+        public RaycastResult pointerCurrentRaycast;
         public bool eligibleForClick, dragging;
-        public int pointerId = -1;
         public Vector2 position, delta, pressPosition;
-        public float clickTime;
         public InputButton button;
 
         public PointerEventData(EventSystem eventSystem) : base(eventSystem) { }
@@ -69,12 +57,6 @@ namespace UnityEngine.EventSystems
     public struct RaycastResult
     {
         public GameObject gameObject;
-        public float distance;
-        public int depth;
-        public int sortingOrder;
-        public Vector2 screenPosition;
-        public int index;
-        public bool isValid { get { return gameObject != null; } }
     }
 
     // An EventSystem defers to an input module on its object: a disabled one stops all processing,
@@ -154,11 +136,9 @@ namespace UnityEngine.EventSystems
         public static EventSystem current
         {
             get { return s_Systems.Count > 0 ? s_Systems[s_Systems.Count - 1] : null; }
-            set { if (value != null && s_Systems.Remove(value)) s_Systems.Add(value); }
         }
 
         public GameObject currentSelectedGameObject { get { return m_CurrentSelected; } }
-        public bool alreadySelecting { get { return m_Selecting; } }
 
         protected virtual void OnEnable() { s_Systems.Remove(this); s_Systems.Add(this); }
         protected virtual void OnDisable() { s_Systems.Remove(this); }
@@ -229,7 +209,6 @@ namespace UnityEngine.EventSystems
             foreach (KeyValuePair<long, RaycastResult> h in hits)
             {
                 RaycastResult r = h.Value;
-                r.index = raycastResults.Count;
                 raycastResults.Add(r);
             }
         }
@@ -252,7 +231,7 @@ namespace UnityEngine.EventSystems
                 if (!graphic.enabled || !graphic.raycastTarget || !blocks || !raycaster || graphic.rectTransform == null) continue;
                 if (!RectTransformUtility.RectangleContainsScreenPoint(graphic.rectTransform, pos, cam)) continue;
                 long key = ((long)rank << 48) + ((long)(order + 32768) << 32) + depth;
-                hits.Add(new KeyValuePair<long, RaycastResult>(key, new RaycastResult { gameObject = graphic.gameObject, depth = depth, sortingOrder = order, screenPosition = pos }));
+                hits.Add(new KeyValuePair<long, RaycastResult>(key, new RaycastResult { gameObject = graphic.gameObject }));
             }
             for (int i = 0; i < t.childCount; i++)
                 if (t.GetChild(i).gameObject.activeSelf) Walk(t.GetChild(i), cam, rank, order, blocks, raycaster, pos, ref depth, hits);
@@ -284,12 +263,9 @@ namespace UnityEngine.EventSystems
                 pd.dragging = false;
                 pd.delta = Vector2.zero;
                 pd.pressPosition = pos;
-                pd.pointerPressRaycast = pd.pointerCurrentRaycast;
                 if (ExecuteEvents.GetEventHandler<ISelectHandler>(over) != m_CurrentSelected) SetSelectedGameObject(null, pd);
                 GameObject press = ExecuteEvents.ExecuteHierarchy(over, pd, ExecuteEvents.pointerDownHandler);
                 pd.pointerPress = press != null ? press : ExecuteEvents.GetEventHandler<IPointerClickHandler>(over);
-                pd.rawPointerPress = over;
-                pd.clickTime = Time.unscaledTime;
                 pd.pointerDrag = ExecuteEvents.GetEventHandler<IDragHandler>(over);
             }
             else if (Input.GetMouseButton(0) && pd.pointerDrag != null)
@@ -314,7 +290,7 @@ namespace UnityEngine.EventSystems
                 if (pd.pointerPress != null && pd.pointerPress == clickHandler && pd.eligibleForClick)
                     ExecuteEvents.Execute(pd.pointerPress, pd, ExecuteEvents.pointerClickHandler);
                 pd.eligibleForClick = pd.dragging = false;
-                pd.pointerPress = pd.rawPointerPress = pd.pointerDrag = null;
+                pd.pointerPress = pd.pointerDrag = null;
                 if (Input.touchCount > 0) EnterExit(pd, null);
             }
         }

@@ -121,9 +121,6 @@ namespace UnityEngine.Events
             Persistent.Add(c);
         }
 
-        // Like Unity: removes runtime listeners only.
-        public void RemoveAllListeners() { Calls.Clear(); }
-
         protected void AddCall(Delegate call) { if (call != null) Calls.Add(call); }
         protected void RemoveCall(Delegate call) { Calls.RemoveAll(d => d.Equals(call)); }
 
@@ -156,7 +153,6 @@ namespace UnityEngine.Events
         static readonly Type[] types = { typeof(T0) };
 
         public void AddListener(UnityAction<T0> call) { AddCall(call); }
-        public void RemoveListener(UnityAction<T0> call) { RemoveCall(call); }
         public void Invoke(T0 arg0)
         {
             foreach (Delegate d in InvokePersistent(new object[] { arg0 }, types)) ((UnityAction<T0>)d)(arg0);

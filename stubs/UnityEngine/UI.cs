@@ -10,15 +10,7 @@ namespace UnityEngine
 {
     public enum RenderMode { ScreenSpaceOverlay, ScreenSpaceCamera, WorldSpace }
     public enum TextAnchor { UpperLeft, UpperCenter, UpperRight, MiddleLeft, MiddleCenter, MiddleRight, LowerLeft, LowerCenter, LowerRight }
-    public enum FontStyle { Normal, Bold, Italic, BoldAndItalic }
-    public enum HorizontalWrapMode { Wrap, Overflow }
-    public enum VerticalWrapMode { Truncate, Overflow }
-
-    public class Font : Object
-    {
-        public Font() { }
-        public Font(string name) { this.name = name; }
-    }
+    public enum HorizontalWrapMode { Wrap }
 
     // anchoredPosition is kept as the primary value; localPosition is written from it (anchor
     // reference point in the parent rect + anchoredPosition). A localPosition moved from outside
@@ -32,8 +24,6 @@ namespace UnityEngine
         [SerializeField] Vector2 m_AnchoredPosition, m_SizeDelta = new Vector2(100f, 100f), m_Pivot = new Vector2(0.5f, 0.5f);
         [SerializeField] Vector3 m_Written;
         [SerializeField] Vector2 m_NaturalSize = new Vector2(100f, 100f); // last size set by code, not by layout
-
-        public RectTransform() { }
 
         Rect ParentRect { get { RectTransform p = parent as RectTransform; return p != null ? p.rect : new Rect(0f, 0f, 0f, 0f); } }
 
@@ -128,8 +118,6 @@ namespace UnityEngine
             sizeDelta = s;
         }
 
-        public void SetInsetAndSizeFromParentEdge(Edge edge, float inset, float size) { SetEdge(edge, inset, size, false); }
-
         internal void SetEdge(Edge edge, float inset, float size, bool byLayout)
         {
             int axis = edge == Edge.Top || edge == Edge.Bottom ? 1 : 0;
@@ -140,21 +128,6 @@ namespace UnityEngine
             if (!byLayout) m_NaturalSize[axis] = size;
             m_AnchoredPosition[axis] = end ? -inset - size * (1f - m_Pivot[axis]) : inset + size * m_Pivot[axis];
             Push();
-        }
-
-        public void GetLocalCorners(Vector3[] corners)
-        {
-            Rect r = rect;
-            corners[0] = new Vector3(r.xMin, r.yMin, 0f);
-            corners[1] = new Vector3(r.xMin, r.yMax, 0f);
-            corners[2] = new Vector3(r.xMax, r.yMax, 0f);
-            corners[3] = new Vector3(r.xMax, r.yMin, 0f);
-        }
-
-        public void GetWorldCorners(Vector3[] corners)
-        {
-            GetLocalCorners(corners);
-            for (int i = 0; i < 4; i++) corners[i] = TransformPoint(corners[i]);
         }
     }
 
@@ -212,8 +185,6 @@ namespace UnityEngine
         public bool overrideSorting;
         public float planeDistance = 100f;
         float m_ScaleFactor = 1f;
-
-        public float scaleFactor { get { return m_ScaleFactor; } set { m_ScaleFactor = Math.Max(0.0001f, value); } }
 
         public bool isRootCanvas { get { return ParentCanvas(this) == null; } }
         public Canvas rootCanvas { get { Canvas c = this; for (Canvas p = ParentCanvas(c); p != null; p = ParentCanvas(p)) c = p; return c; } }
@@ -319,7 +290,6 @@ namespace UnityEngine
 
     public sealed class CanvasGroup : Behaviour
     {
-        public float alpha = 1f;
         public bool interactable = true;
         public bool blocksRaycasts = true;
         public bool ignoreParentGroups;
@@ -347,7 +317,7 @@ namespace UnityEngine.UI
 {
     public class CanvasScaler : UIBehaviour
     {
-        public enum ScaleMode { ConstantPixelSize, ScaleWithScreenSize, ConstantPhysicalSize }
+        public enum ScaleMode { ConstantPixelSize, ScaleWithScreenSize }
         public enum ScreenMatchMode { MatchWidthOrHeight, Expand, Shrink }
 
         [SerializeField] ScaleMode m_UiScaleMode;
@@ -356,11 +326,9 @@ namespace UnityEngine.UI
         [SerializeField] ScreenMatchMode m_ScreenMatchMode;
         [SerializeField] float m_MatchWidthOrHeight;
 
-        public ScaleMode uiScaleMode { get { return m_UiScaleMode; } set { m_UiScaleMode = value; Apply(); } }
-        public float scaleFactor { get { return m_ScaleFactor; } set { m_ScaleFactor = Math.Max(0.01f, value); Apply(); } }
+        public ScaleMode uiScaleMode { set { m_UiScaleMode = value; Apply(); } }
         public Vector2 referenceResolution { get { return m_ReferenceResolution; } set { m_ReferenceResolution = value; Apply(); } }
-        public ScreenMatchMode screenMatchMode { get { return m_ScreenMatchMode; } set { m_ScreenMatchMode = value; Apply(); } }
-        public float matchWidthOrHeight { get { return m_MatchWidthOrHeight; } set { m_MatchWidthOrHeight = Mathf.Clamp01(value); Apply(); } }
+        public float matchWidthOrHeight { get { return m_MatchWidthOrHeight; } }
 
         // Takes effect on the canvas at once (Unity does it in the scaler's next Update).
         void Apply()
@@ -387,7 +355,6 @@ namespace UnityEngine.UI
     // Marks a canvas whose graphics take pointer hits (a nested canvas needs its own, as in Unity).
     public class GraphicRaycaster : UIBehaviour
     {
-        public bool ignoreReversedGraphics = true;
     }
 
     public abstract class Graphic : UIBehaviour
@@ -398,40 +365,15 @@ namespace UnityEngine.UI
         public virtual Color color { get { return m_Color; } set { m_Color = value; } }
         public RectTransform rectTransform { get { return transform as RectTransform; } }
 
-        public Canvas canvas
-        {
-            get
-            {
-                for (Transform t = transform; t != null; t = t.parent)
-                {
-                    Canvas c = t.GetComponent<Canvas>();
-                    if (c != null && c.isActiveAndEnabled) return c;
-                }
-                return null;
-            }
-        }
-
-        public virtual void SetAllDirty() { }
         public virtual void SetNativeSize() { }
     }
 
-    public abstract class MaskableGraphic : Graphic
+    public class Image : Graphic
     {
-        public bool maskable = true;
-    }
-
-    public class Image : MaskableGraphic
-    {
-        public enum Type { Simple, Sliced, Tiled, Filled }
-
         public Sprite sprite;
         [SerializeField] Sprite m_OverrideSprite;
-        public Type type;
-        public bool preserveAspect;
-        [SerializeField] float m_FillAmount = 1f;
 
-        public Sprite overrideSprite { get { return m_OverrideSprite != null ? m_OverrideSprite : sprite; } set { m_OverrideSprite = value; } }
-        public float fillAmount { get { return m_FillAmount; } set { m_FillAmount = Mathf.Clamp01(value); } }
+        public Sprite overrideSprite { get { return m_OverrideSprite != null ? m_OverrideSprite : sprite; } }
 
         // Size from the sprite's pixel rect (at 100 pixels per unit, one pixel per canvas unit).
         public override void SetNativeSize()
@@ -445,24 +387,19 @@ namespace UnityEngine.UI
         }
     }
 
-    public class RawImage : MaskableGraphic
+    public class RawImage : Graphic
     {
         public Texture texture;
     }
 
-    public class Text : MaskableGraphic
+    public class Text : Graphic
     {
         static readonly Regex tags = new Regex("<[^>]*>");
 
         [SerializeField] string m_Text = "";
-        public Font font;
         public int fontSize = 14;
-        public FontStyle fontStyle;
-        public TextAnchor alignment;
         public float lineSpacing = 1f;
-        public bool resizeTextForBestFit;
         public HorizontalWrapMode horizontalOverflow;
-        public VerticalWrapMode verticalOverflow;
 
         public string text { get { return m_Text; } set { m_Text = value ?? ""; } }
 
@@ -491,9 +428,7 @@ namespace UnityEngine.UI
     public struct SpriteState
     {
         public Sprite highlightedSprite;
-        public Sprite pressedSprite;
         public Sprite selectedSprite;
-        public Sprite disabledSprite;
     }
 
     public struct Navigation
@@ -509,19 +444,15 @@ namespace UnityEngine.UI
     public class Selectable : UIBehaviour, IPointerDownHandler, IPointerUpHandler, IPointerEnterHandler, IPointerExitHandler,
         ISelectHandler, IDeselectHandler, IMoveHandler
     {
-        protected enum SelectionState { Normal, Highlighted, Pressed, Selected, Disabled }
-
         static readonly List<Selectable> s_Selectables = new List<Selectable>();
 
         [SerializeField] bool m_Interactable = true;
         public Navigation navigation = Navigation.defaultNavigation;
         public Graphic targetGraphic;
         public SpriteState spriteState;
-        [NonSerialized] bool isPointerInside, isPointerDown, hasSelection;
 
         public bool interactable
         {
-            get { return m_Interactable; }
             set
             {
                 if (m_Interactable == value) return;
@@ -531,29 +462,11 @@ namespace UnityEngine.UI
             }
         }
 
-        protected SelectionState currentSelectionState
-        {
-            get
-            {
-                if (!IsInteractable()) return SelectionState.Disabled;
-                if (isPointerDown) return SelectionState.Pressed;
-                if (hasSelection) return SelectionState.Selected;
-                return isPointerInside ? SelectionState.Highlighted : SelectionState.Normal;
-            }
-        }
-
         protected virtual void Awake() { if (targetGraphic == null) targetGraphic = GetComponent<Graphic>(); }
         protected virtual void OnEnable() { s_Selectables.Add(this); }
-        protected virtual void OnDisable() { s_Selectables.Remove(this); isPointerInside = isPointerDown = hasSelection = false; }
+        protected virtual void OnDisable() { s_Selectables.Remove(this); }
 
         public virtual bool IsInteractable() { return m_Interactable && CanvasGroup.Allows(transform, false); }
-
-        public virtual void Select()
-        {
-            EventSystem es = EventSystem.current;
-            if (es == null || es.alreadySelecting) return;
-            es.SetSelectedGameObject(gameObject);
-        }
 
         // Unity's scoring: the most in-line, nearest interactable selectable from this rect's edge.
         public Selectable FindSelectable(Vector3 dir)
@@ -614,14 +527,13 @@ namespace UnityEngine.UI
             if (eventData.button != PointerEventData.InputButton.Left) return;
             if (IsInteractable() && navigation.mode != Navigation.Mode.None && EventSystem.current != null)
                 EventSystem.current.SetSelectedGameObject(gameObject, eventData);
-            isPointerDown = true;
         }
 
-        public virtual void OnPointerUp(PointerEventData eventData) { isPointerDown = false; }
-        public virtual void OnPointerEnter(PointerEventData eventData) { isPointerInside = true; }
-        public virtual void OnPointerExit(PointerEventData eventData) { isPointerInside = false; }
-        public virtual void OnSelect(BaseEventData eventData) { hasSelection = true; }
-        public virtual void OnDeselect(BaseEventData eventData) { hasSelection = false; }
+        public virtual void OnPointerUp(PointerEventData eventData) { }
+        public virtual void OnPointerEnter(PointerEventData eventData) { }
+        public virtual void OnPointerExit(PointerEventData eventData) { }
+        public virtual void OnSelect(BaseEventData eventData) { }
+        public virtual void OnDeselect(BaseEventData eventData) { }
     }
 
     public class Button : Selectable, IPointerClickHandler, ISubmitHandler
@@ -630,7 +542,7 @@ namespace UnityEngine.UI
 
         [SerializeField] ButtonClickedEvent m_OnClick = new ButtonClickedEvent();
 
-        public ButtonClickedEvent onClick { get { return m_OnClick ?? (m_OnClick = new ButtonClickedEvent()); } set { m_OnClick = value; } }
+        public ButtonClickedEvent onClick { get { return m_OnClick ?? (m_OnClick = new ButtonClickedEvent()); } }
 
         void Press()
         {
@@ -646,33 +558,6 @@ namespace UnityEngine.UI
         public virtual void OnSubmit(BaseEventData eventData) { Press(); }
     }
 
-    public class Toggle : Selectable, IPointerClickHandler, ISubmitHandler
-    {
-        [Serializable] public class ToggleEvent : UnityEvent<bool> { }
-
-        [SerializeField] bool m_IsOn;
-        public ToggleEvent onValueChanged = new ToggleEvent();
-
-        public bool isOn { get { return m_IsOn; } set { Set(value, true); } }
-        public void SetIsOnWithoutNotify(bool value) { Set(value, false); }
-
-        void Set(bool value, bool notify)
-        {
-            if (m_IsOn == value) return;
-            m_IsOn = value;
-            if (notify && onValueChanged != null) onValueChanged.Invoke(value);
-        }
-
-        void InternalToggle() { if (IsActive() && IsInteractable()) isOn = !isOn; }
-
-        public virtual void OnPointerClick(PointerEventData eventData)
-        {
-            if (eventData.button == PointerEventData.InputButton.Left) InternalToggle();
-        }
-
-        public virtual void OnSubmit(BaseEventData eventData) { InternalToggle(); }
-    }
-
     // A horizontal left-to-right slider; a press or drag sets the value from the pointer's place
     // along its rect.
     public class Slider : Selectable, IDragHandler
@@ -683,18 +568,14 @@ namespace UnityEngine.UI
         [SerializeField] bool m_WholeNumbers;
         public SliderEvent onValueChanged = new SliderEvent();
 
-        public float minValue { get { return m_MinValue; } set { m_MinValue = value; Set(m_Value, true); } }
-        public float maxValue { get { return m_MaxValue; } set { m_MaxValue = value; Set(m_Value, true); } }
-        public bool wholeNumbers { get { return m_WholeNumbers; } set { m_WholeNumbers = value; Set(m_Value, true); } }
+        public float minValue { set { m_MinValue = value; Set(m_Value, true); } }
+        public float maxValue { set { m_MaxValue = value; Set(m_Value, true); } }
         public virtual float value { get { return m_WholeNumbers ? Mathf.Round(m_Value) : m_Value; } set { Set(value, true); } }
 
         public float normalizedValue
         {
-            get { return m_MinValue == m_MaxValue ? 0f : Mathf.InverseLerp(m_MinValue, m_MaxValue, value); }
             set { this.value = m_MinValue + (m_MaxValue - m_MinValue) * value; }
         }
-
-        public virtual void SetValueWithoutNotify(float input) { Set(input, false); }
 
         protected virtual void Set(float input, bool sendCallback)
         {
