@@ -8,7 +8,7 @@ using UnityEngine.SceneManagement;
 
 public static class Program
 {
-    public const float FrameTime = 1f / 60f;
+    const float FrameTime = 1f / 60f;
 
     public static int Main(string[] args)
     {
@@ -86,16 +86,12 @@ public static class Program
     /// <summary>A quick tap of the left mouse button at a screen pixel (origin bottom left).</summary>
     public static void Click(float x, float y)
     {
-        Input.SetMousePosition(new Vector3(x, y, 0f));
-        Input.SetMouseButton(0, true);
-        Frames(1);
-        Input.SetMouseButton(0, false);
-        Frames(1);
+        Drag(x, y, x, y, 0);
     }
 
-    public static void Drag(float x1, float y1, float x2, float y2)
+    /// <summary>Press at one pixel, move to the other over that many frames, release.</summary>
+    public static void Drag(float x1, float y1, float x2, float y2, int steps = 10)
     {
-        const int steps = 10;
         Input.SetMousePosition(new Vector3(x1, y1, 0f));
         Input.SetMouseButton(0, true);
         Frames(1);
@@ -110,9 +106,10 @@ public static class Program
 
     static void Keys(string[] a)
     {
-        for (int i = 1; i < a.Length; i++) Input.SetKey((KeyCode)Enum.Parse(typeof(KeyCode), a[i], true), true);
+        KeyCode[] keys = Array.ConvertAll(a[1..], name => Enum.Parse<KeyCode>(name, true));
+        foreach (KeyCode key in keys) Input.SetKey(key, true);
         Frames(1);
-        for (int i = 1; i < a.Length; i++) Input.SetKey((KeyCode)Enum.Parse(typeof(KeyCode), a[i], true), false);
+        foreach (KeyCode key in keys) Input.SetKey(key, false);
         Frames(1);
     }
 

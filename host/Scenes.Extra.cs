@@ -65,15 +65,16 @@ public static partial class Scenes
     /// the developer tools (sprite hider, findable markers, sorting flattener, screenshots, version).</summary>
     static void BuildTrailer()
     {
-        BuildLevel(TrailerBand);
+        BuildLevel();
         CharacterPopper popper = new GameObject("CharacterPopper").AddComponent<CharacterPopper>();
         popper.appearSound = new Sound("Pling");
         for (int i = 0; i < 6; i++)
         {
             GameObject go = new GameObject("Musician" + i);
             go.transform.position = new Vector3(-10f + 4f * i, -3f, 0f);
-            go.AddComponent<SpriteRenderer>().sprite = Sprite.Blank(go.name, 1f, 2f);
-            go.GetComponent<SpriteRenderer>().sortingOrder = i;
+            SpriteRenderer sprite = go.AddComponent<SpriteRenderer>();
+            sprite.sprite = Sprite.Blank(go.name, 1f, 2f);
+            sprite.sortingOrder = i;
             go.AddComponent<Animator>().runtimeAnimatorController = new RuntimeAnimatorController("Musician", new AnimationClip("Idle", 1f), new AnimationClip("Dance", 1f));
             go.AddComponent<Character>();
         }

@@ -10,7 +10,7 @@ public static partial class Scenes
     static GameObject tapSmokePrefab, targetPreviewPrefab, foundCirclePrefab;
     static GameObject[] levelPreviewPrefabs;
 
-    public static void BuildInGame()
+    static void BuildInGame()
     {
         Canvas canvas = MakeCanvas("InGameCanvas", 0, Camera.main);
         Transform root = canvas.transform;
@@ -134,12 +134,11 @@ public static partial class Scenes
     {
         RectTransform rt = UI("TargetInfo", root, new Vector2(0.5f, 0f), new Vector2(0.5f, 0f), new Vector2(0f, 217.5f), new Vector2(700f, 200f));
         rt.pivot = new Vector2(0.5f, 0f);
-        rt.anchoredPosition = new Vector2(0f, 217.5f);
         rt.gameObject.AddLayoutGroup<HorizontalLayoutGroup>(0f, TextAnchor.LowerCenter, true, true);
         TargetInfo info = rt.gameObject.AddComponent<TargetInfo>();
 
         GameObject background = Panel("Background", rt, Vector2.zero, new Vector2(700f, 200f));
-        VerticalLayoutGroup layout = (VerticalLayoutGroup)background.AddLayoutGroup<VerticalLayoutGroup>(20f, TextAnchor.LowerCenter, true, true);
+        VerticalLayoutGroup layout = background.AddLayoutGroup<VerticalLayoutGroup>(20f, TextAnchor.LowerCenter, true, true);
         layout.padding = new RectOffset(50, 50, 30, 30);
         Transform bg = background.transform;
         info.areaNameLocalize = Term("AreaName", bg, new Vector2(0f, 60f), new Vector2(600f, 50f), null);
@@ -289,27 +288,11 @@ public static partial class Scenes
     static GameObject FoundCirclePrefab()
     {
         if (foundCirclePrefab) return foundCirclePrefab;
-        foundCirclePrefab = Engine.CreatePrefab("FoundCircle");
-        RectTransform rt = foundCirclePrefab.AddComponent<RectTransform>();
-        rt.anchorMin = Vector2.zero;
-        rt.anchorMax = Vector2.one;
-        rt.sizeDelta = Vector2.zero;
-        RectTransform panel = UI("Panel", rt, Vector2.zero, Vector2.zero);
-        RectTransform circle = (RectTransform)Panel("Circle", panel, Vector2.zero, new Vector2(96f, 96f)).transform;
-        RectTransform locator = UI("FindableLocator", circle, Vector2.zero, Vector2.zero);
-        RectTransform plate = (RectTransform)Panel("NamePlate", panel, new Vector2(0f, -60f), new Vector2(300f, 50f)).transform;
-        Localize name = Term("Name", plate, Vector2.zero, new Vector2(300f, 50f), null);
-        RectTransform checkmark = (RectTransform)Panel("Checkmark", panel, new Vector2(2.8f, -40f), new Vector2(42f, 32f)).transform;
-        // The circle shows over the level without catching taps.
-        foreach (Graphic graphic in foundCirclePrefab.GetComponentsInChildren<Graphic>(true)) graphic.raycastTarget = false;
-        FoundCircle found = foundCirclePrefab.AddComponent<FoundCircle>();
-        found.panelToPosition = panel;
-        found.namePlate = plate;
-        found.targetName = name;
-        found.circleTransform = circle;
-        found.checkmark = checkmark;
-        found.findableLocator = locator;
-        return foundCirclePrefab;
+        FoundCircle found = CirclePrefab("FoundCircle").AddComponent<FoundCircle>();
+        found.panelToPosition = CircleParts(found.transform, out found.circleTransform, out found.findableLocator, out found.namePlate);
+        found.targetName = Term("Name", found.namePlate, Vector2.zero, new Vector2(300f, 50f), null);
+        found.checkmark = (RectTransform)Panel("Checkmark", found.panelToPosition, new Vector2(2.8f, -40f), new Vector2(42f, 32f)).transform;
+        return foundCirclePrefab = Untappable(found.gameObject);
     }
 
     /// <summary>The little drawing of each level the progress popup shows, named after the level.</summary>

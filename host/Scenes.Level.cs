@@ -5,9 +5,6 @@ using UnityEngine.UI;
 
 public static partial class Scenes
 {
-    /// <summary>The world area every level's camera may show.</summary>
-    public static readonly Rect LevelBounds = new Rect(-16f, -9f, 32f, 18f);
-
     /// <summary>Where the findables Target1..Target3 stand: in view at the start, clear of the
     /// targets strip and the target info.</summary>
     public static readonly Vector3[] TargetPositions = { new Vector3(-3f, 0f, 0f), new Vector3(0f, 1.5f, 0f), new Vector3(4f, -1f, 0f) };
@@ -16,11 +13,12 @@ public static partial class Scenes
     /// clicks played by exact clip name.</summary>
     static readonly string[] soundGroupNames = { "Tap", "PrePling", "Pling", "Error", "Toot", "TickTi", "Hallo" };
 
-    public static void BuildLevel(string name)
+    static void BuildLevel()
     {
         BuildPersistent();
         Camera camera = BuildCamera();
-        camera.gameObject.AddComponent<CameraControls>().levelBounds = LevelBounds;
+        // The world area every level's camera may show.
+        camera.gameObject.AddComponent<CameraControls>().levelBounds = new Rect(-16f, -9f, 32f, 18f);
 
         new GameObject("LevelResources").AddComponent<LevelResources>();
 
@@ -93,9 +91,9 @@ public static partial class Scenes
         for (int i = 0; i < soundGroupNames.Length; i++)
         {
             string n = soundGroupNames[i];
-            groups[i] = new SoundManager.SoundGroup { name = n, volume = 1f, clips = new[] { AudioClip.Blank(n, n == "Hallo" ? 1f : 0.5f) } };
+            groups[i] = new SoundManager.SoundGroup { name = n, clips = new[] { AudioClip.Blank(n, n == "Hallo" ? 1f : 0.5f) } };
         }
-        groups[soundGroupNames.Length] = new SoundManager.SoundGroup { name = "Click", volume = 1f, clips = new[] { AudioClip.Blank("Click01", 0.2f), AudioClip.Blank("Click02", 0.2f) } };
+        groups[soundGroupNames.Length] = new SoundManager.SoundGroup { name = "Click", clips = new[] { AudioClip.Blank("Click01", 0.2f), AudioClip.Blank("Click02", 0.2f) } };
         return groups;
     }
 

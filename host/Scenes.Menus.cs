@@ -12,7 +12,7 @@ public static partial class Scenes
     static readonly string[] themeNames = { "Forest", "DryLands", "City", "Snow", "Band", "Beach", "Factory" };
     static readonly int[][] themes = { LevelManager.themeForest, LevelManager.themeDryLands, LevelManager.themeCity, LevelManager.themeSnow, LevelManager.themeBand, LevelManager.themeBeach, LevelManager.themeFactory };
 
-    public static void BuildLevelSelection()
+    static void BuildLevelSelection()
     {
         BuildPersistent();
         Camera camera = BuildCamera();
@@ -115,7 +115,7 @@ public static partial class Scenes
         return newLabelPrefab;
     }
 
-    public static void BuildInBetween()
+    static void BuildInBetween()
     {
         BuildPersistent();
         Camera camera = BuildCamera();
@@ -148,7 +148,7 @@ public static partial class Scenes
     static readonly string[] creditNames = { "Ada", "Bo", "Cas", "Dee", "Eli", "Fay", "Gus" };
     static readonly TriggerCredits.CreditsType[] creditRoles = { TriggerCredits.CreditsType.GameDesigner, TriggerCredits.CreditsType.Illustrator, TriggerCredits.CreditsType.ProducerFilmmaker, TriggerCredits.CreditsType.SoundDesigner, TriggerCredits.CreditsType.Writer, TriggerCredits.CreditsType.Translator, TriggerCredits.CreditsType.Playtester };
 
-    public static void BuildCredits()
+    static void BuildCredits()
     {
         BuildPersistent();
         Camera camera = BuildCamera();
@@ -177,20 +177,11 @@ public static partial class Scenes
     static GameObject CreditsCirclePrefab()
     {
         if (creditsCirclePrefab) return creditsCirclePrefab;
-        creditsCirclePrefab = Engine.CreatePrefab("CreditsCircle");
-        RectTransform rt = creditsCirclePrefab.AddComponent<RectTransform>();
-        rt.anchorMin = Vector2.zero;
-        rt.anchorMax = Vector2.one;
-        rt.sizeDelta = Vector2.zero;
-        CreditsCircle circle = creditsCirclePrefab.AddComponent<CreditsCircle>();
-        circle.panelToPosition = UI("Panel", rt, Vector2.zero, Vector2.zero);
-        circle.circleTransform = (RectTransform)Panel("Circle", circle.panelToPosition, Vector2.zero, new Vector2(96f, 96f)).transform;
-        circle.characterLocator = UI("CharacterLocator", circle.circleTransform, Vector2.zero, Vector2.zero);
-        circle.namePanel = (RectTransform)Panel("NamePanel", circle.panelToPosition, new Vector2(0f, -60f), new Vector2(300f, 50f)).transform;
+        CreditsCircle circle = CirclePrefab("CreditsCircle").AddComponent<CreditsCircle>();
+        circle.panelToPosition = CircleParts(circle.transform, out circle.circleTransform, out circle.characterLocator, out circle.namePanel);
         circle.targetName = Label("Name", circle.namePanel, Vector2.zero, new Vector2(300f, 50f), "");
         circle.rolePanel = (RectTransform)Panel("RolePanel", circle.panelToPosition, new Vector2(0f, -30f), new Vector2(300f, 40f)).transform;
         circle.targetRole = Term("Role", circle.rolePanel, Vector2.zero, new Vector2(300f, 40f), null);
-        foreach (Graphic graphic in creditsCirclePrefab.GetComponentsInChildren<Graphic>(true)) graphic.raycastTarget = false;
-        return creditsCirclePrefab;
+        return creditsCirclePrefab = Untappable(circle.gameObject);
     }
 }

@@ -20,23 +20,21 @@ public class CameraControls : MonoBehaviour
 	/// </summary>
 	public static float visibleCircleSqrd;
 
-	[Header("Level")]
 	public Rect levelBounds = new Rect(-20f, -12f, 40f, 24f);	// world area the view may show
 	public float minOrthographicSize = 2f;
-	public float maxOrthographicSize = 12f;						// also capped by what fits in levelBounds
 
-	[Header("Feel")]
-	public float controllerMoveSpeed = 1.5f;	// orthographic sizes per second at full stick
-	public float controllerZoomSpeed = 1f;		// zoom factor per second at full axis
-	public float targetsPanelThickness = 200f;	// canvas units the targets strip covers at its screen edge
-	public float visibleMargin = 2f;			// world units
+	private const float maxOrthographicSize = 12f;		// also capped by what fits in levelBounds
+	private const float controllerMoveSpeed = 1.5f;		// orthographic sizes per second at full stick
+	private const float controllerZoomSpeed = 1f;		// zoom factor per second at full axis
+	private const float targetsPanelThickness = 200f;	// canvas units the targets strip covers at its screen edge
+	private const float visibleMargin = 2f;				// world units
 
 	private Camera cam;
 	private Player input;
 	private bool controllable = true;
 	private bool waitForInteraction;
 	private bool pressStartedOverUI;
-	private float scrollSensitivity = 0.2f;
+	private float scrollSensitivity;
 	private bool invertMoveDirection;
 	// Screen fractions covered by the targets strip, set by UpdateCameraBounds.
 	private float panelLeft, panelRight, panelBottom;
@@ -110,11 +108,7 @@ public class CameraControls : MonoBehaviour
 			return;
 		}
 		TargetsPanel.PanelPosition position = TargetsPanel.instance != null ? TargetsPanel.instance.currentTargetsPanelPosition : TargetsPanel.GetWantedPanelPosition();
-		// Before the interface is loaded there is no canvas yet; the reference resolution stands in.
 		Vector2 canvasSize = CanvasHelper.CanvasSize();
-		if (canvasSize.x <= 0f || canvasSize.y <= 0f) {
-			canvasSize = CanvasHelper.GetReferenceResolution();
-		}
 		if (canvasSize.x <= 0f || canvasSize.y <= 0f) {
 			return;
 		}

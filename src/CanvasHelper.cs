@@ -10,7 +10,7 @@ using UnityEngine.UI;
 /// </summary>
 public class CanvasHelper : MonoBehaviour
 {
-    public static CanvasHelper instance;
+    static CanvasHelper instance;
     /// <summary>
     /// Raised after ApplicationManager.isLandscape and the canvas scalers are updated.
     /// </summary>
@@ -35,10 +35,8 @@ public class CanvasHelper : MonoBehaviour
         }
         instance = this;
         DontDestroyOnLoad(gameObject);
-        RememberScreen();
-        ApplicationManager.isLandscape = Screen.width >= Screen.height;
         SceneManager.sceneLoaded += OnSceneLoaded;
-        ApplyReferenceResolution();
+        TakeScreen();
     }
 
     void OnDestroy()
@@ -59,19 +57,22 @@ public class CanvasHelper : MonoBehaviour
     {
         if (Screen.width != lastWidth || Screen.height != lastHeight || Screen.orientation != lastOrientation || Screen.safeArea != lastSafeArea)
         {
-            RememberScreen();
-            ApplicationManager.isLandscape = Screen.width >= Screen.height;
-            ApplyReferenceResolution();
+            TakeScreen();
             OnResolutionOrOrientationChanged.Invoke();
         }
     }
 
-    void RememberScreen()
+    /// <summary>
+    /// Remembers the screen, then updates ApplicationManager.isLandscape and the canvas scalers.
+    /// </summary>
+    void TakeScreen()
     {
         lastWidth = Screen.width;
         lastHeight = Screen.height;
         lastOrientation = Screen.orientation;
         lastSafeArea = Screen.safeArea;
+        ApplicationManager.isLandscape = Screen.width >= Screen.height;
+        ApplyReferenceResolution();
     }
 
     /// <summary>

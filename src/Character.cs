@@ -53,7 +53,7 @@ public class Character : MonoBehaviour {
 	}
 
 	public void PlayAnimation (string stateName) {
-		PlayAnimation(new CharacterAnimation(stateName, GetArmCurveForAnimationName(stateName)), -1f);
+		PlayAnimation(Named(stateName), -1f);
 	}
 
 	/// <summary>
@@ -76,10 +76,14 @@ public class Character : MonoBehaviour {
 	/// Poses the character at the start of the state and stops the animator there.
 	/// </summary>
 	public void DisableAnimator (string stateName) {
-		PlayAnimation(new CharacterAnimation(stateName, GetArmCurveForAnimationName(stateName)), 0f);
+		PlayAnimation(Named(stateName), 0f);
 		if (animator != null) {
 			animator.enabled = false;
 		}
+	}
+
+	private static CharacterAnimation Named (string stateName) {
+		return new CharacterAnimation(stateName, GetArmCurveForAnimationName(stateName));
 	}
 
 	/// <summary>

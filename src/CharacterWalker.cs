@@ -20,7 +20,7 @@ public class CharacterWalker : MonoBehaviour {
 	// Items carried by the walker, kept in front of it after every sort.
 	public SpriteRenderer[] carriedRenderers = new SpriteRenderer[0];
 
-	protected bool isWalking = true;
+	private bool isWalking = true;
 
 	private Character character;
 	private Animator animator;

@@ -16,7 +16,7 @@ public class Inp
     const float quickTapDistance = 150f;
 
     int frame = -1;
-    bool held, down, up, active, pastQuickTap, fromTouch;
+    bool down, up, active, pastQuickTap, fromTouch;
     Vector2 position, lastPosition, delta, startPosition;
     float startTime;
     int historyCount;
@@ -110,7 +110,7 @@ public class Inp
         }
         touchPositions = positions;
 
-        bool wasActive = active;
+        bool wasActive = active, held;
         fromTouch = Input.touchCount > 0;
         if (fromTouch)
         {

@@ -19,14 +19,12 @@ public class SoundManager : MonoBehaviour
     {
         public string name;
         public AudioClip[] clips = new AudioClip[0];
-        [Range(0f, 1f)]
-        public float volume = 1f;
     }
 
     class Voice
     {
         public AudioSource source;
-        public float volume; // the sound's volume times its group's, before the player's volume
+        public float volume; // the sound's own volume, before the player's volume
     }
 
     public static SoundManager instance;
@@ -104,7 +102,7 @@ public class SoundManager : MonoBehaviour
         {
             return group.clips;
         }
-        AudioClip clip = instance.FindClip(sound.name, out group);
+        AudioClip clip = instance.FindClip(sound.name);
         return clip != null ? new AudioClip[] { clip } : null;
     }
 
@@ -138,7 +136,7 @@ public class SoundManager : MonoBehaviour
             if (source != null && !ambientSources.Contains(source))
             {
                 ambientSources.Add(source);
-                source.SetVolumeMultipier(GetVolume() * volumeMultiplier);
+                source.SetVolumeMultipier(MasterVolume());
             }
         }
         else
@@ -182,21 +180,17 @@ public class SoundManager : MonoBehaviour
             return null;
         }
         SoundGroup group = instance.FindGroup(sound.name);
-        AudioClip clip = null;
-        if (sound.playAny && group != null && group.clips != null && group.clips.Length > 0)
+        bool groupHasClips = group != null && group.clips != null && group.clips.Length > 0;
+        AudioClip clip;
+        if (sound.playAny && groupHasClips)
         {
             clip = group.clips[UnityEngine.Random.Range(0, group.clips.Length)];
         }
         else
         {
             // The exact clip; a group name without playAny plays the group's first clip.
-            SoundGroup clipGroup;
-            clip = instance.FindClip(sound.name, out clipGroup);
-            if (clip != null)
-            {
-                group = clipGroup;
-            }
-            else if (group != null && group.clips != null && group.clips.Length > 0)
+            clip = instance.FindClip(sound.name);
+            if (clip == null && groupHasClips)
             {
                 clip = group.clips[0];
             }
@@ -208,20 +202,28 @@ public class SoundManager : MonoBehaviour
         }
 
         Voice voice = instance.GetFreeVoice();
-        voice.volume = sound.GetVolume() * group.volume;
+        voice.volume = sound.GetVolume();
         voice.source.transform.position = position;
         voice.source.spatialBlend = spatialBlend;
         voice.source.priority = priority;
         voice.source.loop = false;
         voice.source.clip = clip;
-        voice.source.volume = voice.volume * GetVolume() * volumeMultiplier;
+        voice.source.volume = voice.volume * MasterVolume();
         voice.source.Play();
         return clip;
     }
 
+    /// <summary>
+    /// The player's volume times the passing factor.
+    /// </summary>
+    static float MasterVolume()
+    {
+        return GetVolume() * volumeMultiplier;
+    }
+
     static void ApplyVolume()
     {
-        float volume = GetVolume() * volumeMultiplier;
+        float volume = MasterVolume();
         if (instance != null)
         {
             foreach (Voice voice in instance.voices)
@@ -253,11 +255,11 @@ public class SoundManager : MonoBehaviour
         return null;
     }
 
-    AudioClip FindClip(string clipName, out SoundGroup group)
+    AudioClip FindClip(string clipName)
     {
         for (int i = 0; soundGroups != null && i < soundGroups.Length; i++)
         {
-            group = soundGroups[i];
+            SoundGroup group = soundGroups[i];
             for (int j = 0; group != null && group.clips != null && j < group.clips.Length; j++)
             {
                 if (group.clips[j] != null && group.clips[j].name == clipName)
@@ -266,7 +268,6 @@ public class SoundManager : MonoBehaviour
                 }
             }
         }
-        group = null;
         return null;
     }
 

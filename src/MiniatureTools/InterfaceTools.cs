@@ -15,10 +15,7 @@ namespace MiniatureTools
 		/// the copy is scaled and centred into the locator's rect; otherwise the caller places it.
 		/// </summary>
 		public static GameObject CreateInterfaceFindable (RectTransform locator, Findable findable, bool fitIntoLocator) {
-			GameObject copy = CreateCopy(locator, findable.gameObject);
-			// The copy's own list: Instantiate points its references at the copy's components.
-			MakeInterfaceOnly(copy, copy.GetComponent<Findable>().componentsToRemoveInInterface, findable.GetComponent<Character>() != null);
-
+			GameObject copy = CreateCopy(locator, findable, f => f.componentsToRemoveInInterface);
 			Character character = copy.GetComponent<Character>();
 			if (character != null && !string.IsNullOrEmpty(findable.characterAnimationInInterface)) {
 				character.PlayAnimation(findable.characterAnimationInInterface);
@@ -33,24 +30,24 @@ namespace MiniatureTools
 		/// The same copy for a credited character; the caller places and scales it.
 		/// </summary>
 		public static GameObject CreateInterfaceCredits (RectTransform locator, TriggerCredits credits) {
-			GameObject copy = CreateCopy(locator, credits.gameObject);
 			// The copy's TriggerCredits filled its list with its own components in Awake.
-			MakeInterfaceOnly(copy, copy.GetComponent<TriggerCredits>().componentsToRemoveInInterface, credits.GetComponent<Character>() != null);
-			return copy;
+			return CreateCopy(locator, credits, c => c.componentsToRemoveInInterface);
 		}
 
-		static GameObject CreateCopy (RectTransform locator, GameObject original) {
-			GameObject copy = Object.Instantiate(original, locator);
+		/// <summary>
+		/// The copy of original's object under the locator, without the components its own copy of
+		/// original lists (Instantiate points the list at the copy's components).
+		/// </summary>
+		static GameObject CreateCopy<T> (RectTransform locator, T original, System.Func<T, MonoBehaviour[]> componentsToRemove) where T : Component {
+			GameObject copy = Object.Instantiate(original.gameObject, locator);
 			copy.transform.localPosition = Vector3.zero;
 			copy.transform.localRotation = Quaternion.identity;
 			// A findable hidden in the level is still shown in the interface.
 			copy.SetActive(true);
-			return copy;
-		}
 
-		static void MakeInterfaceOnly (GameObject copy, MonoBehaviour[] componentsToRemove, bool hasCharacter) {
-			if (componentsToRemove != null) {
-				foreach (MonoBehaviour component in componentsToRemove) {
+			MonoBehaviour[] toRemove = componentsToRemove(copy.GetComponent<T>());
+			if (toRemove != null) {
+				foreach (MonoBehaviour component in toRemove) {
 					// Only the copy's components: never the original's.
 					if (component != null && component.transform.IsChildOf(copy.transform)) {
 						Object.DestroyImmediate(component);
@@ -69,7 +66,7 @@ namespace MiniatureTools
 			LevelTools.SortDepthRelativeToOutmost(sprites, 1);
 
 			// The circles stop a character copy's Animator at the end, so it must have one.
-			if (hasCharacter) {
+			if (original.GetComponent<Character>() != null) {
 				Animator animator = copy.GetComponent<Animator>();
 				if (animator == null) {
 					animator = copy.AddComponent<Animator>();
@@ -79,6 +76,7 @@ namespace MiniatureTools
 					character.animator = animator;
 				}
 			}
+			return copy;
 		}
 
 		/// <summary>

@@ -1,4 +1,4 @@
-using System.Collections.Generic;
+using System;
 using UnityEngine;
 
 namespace MiniatureTools
@@ -14,11 +14,9 @@ namespace MiniatureTools
 		/// </summary>
 		private const float depthOrdersPerUnit = 100f;
 
-		private static List<SpriteRenderer> tmpRenderers = new List<SpriteRenderer>();
-
 		/// <summary>
-		/// Moves the candidates that overlap sprite to the front of the array and returns their
-		/// count. The array keeps its length; entries from count on are left over.
+		/// Moves the candidates that overlap sprite to the front of the array, in their order, and
+		/// returns their count. The array keeps its length; entries from count on are left over.
 		/// </summary>
 		public static int GetOverlappingSpritesNonAlloc (SpriteRenderer sprite, ref SpriteRenderer[] renderers) {
 			if (sprite == null || renderers == null) {
@@ -37,56 +35,32 @@ namespace MiniatureTools
 			return count;
 		}
 
+		/// <summary>
+		/// A new array of the renderers that overlap sprite, in their order; never null.
+		/// </summary>
 		public static SpriteRenderer[] GetOverlappingSprites (SpriteRenderer sprite, SpriteRenderer[] renderers) {
-			tmpRenderers.Clear();
-			if (sprite != null && renderers != null) {
-				Bounds bounds = sprite.bounds;
-				for (int i = 0; i < renderers.Length; i++) {
-					if (renderers[i] != sprite && IsDrawn(renderers[i]) && Overlaps(bounds, renderers[i].bounds)) {
-						tmpRenderers.Add(renderers[i]);
-					}
-				}
-			}
-			return tmpRenderers.ToArray();
+			SpriteRenderer[] overlapping = renderers == null ? null : (SpriteRenderer[])renderers.Clone();
+			Array.Resize(ref overlapping, GetOverlappingSpritesNonAlloc(sprite, ref overlapping));
+			return overlapping;
 		}
 
 		/// <summary>
 		/// The renderers that overlap any part of the character, its own parts left out.
 		/// </summary>
 		public static SpriteRenderer[] GetOverlappingSprites (Character character, SpriteRenderer[] renderers) {
-			tmpRenderers.Clear();
-			if (character != null && renderers != null) {
-				SpriteRenderer[] parts = character.GetComponentsInChildren<SpriteRenderer>();
-				for (int i = 0; i < renderers.Length; i++) {
-					SpriteRenderer candidate = renderers[i];
-					if (!IsDrawn(candidate) || candidate.transform.IsChildOf(character.transform)) {
-						continue;
-					}
-					Bounds candidateBounds = candidate.bounds;
-					for (int j = 0; j < parts.Length; j++) {
-						if (IsDrawn(parts[j]) && Overlaps(parts[j].bounds, candidateBounds)) {
-							tmpRenderers.Add(candidate);
-							break;
-						}
-					}
-				}
+			if (character == null) {
+				return new SpriteRenderer[0];
 			}
-			return tmpRenderers.ToArray();
+			SpriteRenderer[] parts = character.GetComponentsInChildren<SpriteRenderer>();
+			return DrawnWhere(renderers, candidate => !candidate.transform.IsChildOf(character.transform)
+				&& Array.Exists(parts, part => IsDrawn(part) && Overlaps(part.bounds, candidate.bounds)));
 		}
 
 		/// <summary>
 		/// The renderers on the given sorting layer that overlap bounds.
 		/// </summary>
 		public static SpriteRenderer[] GetOverlappingSpritesByBounds (Bounds bounds, SpriteRenderer[] renderers, int sortingLayerID) {
-			tmpRenderers.Clear();
-			if (renderers != null) {
-				for (int i = 0; i < renderers.Length; i++) {
-					if (IsDrawn(renderers[i]) && renderers[i].sortingLayerID == sortingLayerID && Overlaps(bounds, renderers[i].bounds)) {
-						tmpRenderers.Add(renderers[i]);
-					}
-				}
-			}
-			return tmpRenderers.ToArray();
+			return DrawnWhere(renderers, candidate => candidate.sortingLayerID == sortingLayerID && Overlaps(bounds, candidate.bounds));
 		}
 
 		/// <summary>
@@ -94,17 +68,7 @@ namespace MiniatureTools
 		/// parts keep their order among each other.
 		/// </summary>
 		public static void SetCharacterSortOrder (Character character, int sortOrder) {
-			SpriteRenderer[] parts = character.GetComponentsInChildren<SpriteRenderer>(true);
-			if (parts.Length == 0) {
-				return;
-			}
-			int lowest = int.MaxValue;
-			for (int i = 0; i < parts.Length; i++) {
-				lowest = Mathf.Min(lowest, parts[i].sortingOrder);
-			}
-			for (int i = 0; i < parts.Length; i++) {
-				parts[i].sortingOrder = sortOrder + (parts[i].sortingOrder - lowest);
-			}
+			SortDepthRelativeToOutmost(character.GetComponentsInChildren<SpriteRenderer>(true), sortOrder);
 		}
 
 		public static void SortCharacterDepth (Character character) {
@@ -143,6 +107,13 @@ namespace MiniatureTools
 		/// </summary>
 		private static int DepthOrder (float y) {
 			return -Mathf.RoundToInt(y * depthOrdersPerUnit);
+		}
+
+		/// <summary>
+		/// A new array of the drawn renderers that match; never null.
+		/// </summary>
+		private static SpriteRenderer[] DrawnWhere (SpriteRenderer[] renderers, Predicate<SpriteRenderer> match) {
+			return renderers == null ? new SpriteRenderer[0] : Array.FindAll(renderers, candidate => IsDrawn(candidate) && match(candidate));
 		}
 
 		private static bool IsDrawn (SpriteRenderer renderer) {

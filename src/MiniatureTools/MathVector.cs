@@ -9,32 +9,28 @@ namespace MiniatureTools
 		/// callers can detect the end with ==.
 		/// </summary>
 		public static Vector2 ClosestPointOnLineSegment (Vector2 a, Vector2 b, Vector2 point) {
-			Vector2 ab = b - a;
-			float lengthSqrd = ab.x * ab.x + ab.y * ab.y;
-			if (lengthSqrd == 0f) {
-				return a;
-			}
-			float t = ((point.x - a.x) * ab.x + (point.y - a.y) * ab.y) / lengthSqrd;
-			if (t <= 0f) {
-				return a;
-			}
-			if (t >= 1f) {
-				return b;
-			}
-			return new Vector2(a.x + ab.x * t, a.y + ab.y * t);
+			float t = Projection(a, b, point);
+			return t <= 0f ? a : t >= 1f ? b : Lerp(a, b, t);
 		}
 
 		/// <summary>
 		/// Projects point onto the infinite line through a and b.
 		/// </summary>
 		public static Vector2 ClosestPointOnLine (Vector2 a, Vector2 b, Vector2 point) {
+			return Lerp(a, b, Projection(a, b, point));
+		}
+
+		/// <summary>
+		/// Where point projects onto the line through a and b: 0 at a, 1 at b; 0 when a is b.
+		/// </summary>
+		private static float Projection (Vector2 a, Vector2 b, Vector2 point) {
 			Vector2 ab = b - a;
 			float lengthSqrd = ab.x * ab.x + ab.y * ab.y;
-			if (lengthSqrd == 0f) {
-				return a;
-			}
-			float t = ((point.x - a.x) * ab.x + (point.y - a.y) * ab.y) / lengthSqrd;
-			return new Vector2(a.x + ab.x * t, a.y + ab.y * t);
+			return lengthSqrd == 0f ? 0f : ((point.x - a.x) * ab.x + (point.y - a.y) * ab.y) / lengthSqrd;
+		}
+
+		private static Vector2 Lerp (Vector2 a, Vector2 b, float t) {
+			return new Vector2(a.x + (b.x - a.x) * t, a.y + (b.y - a.y) * t);
 		}
 
 		/// <summary>
