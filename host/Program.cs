@@ -21,7 +21,7 @@ public static class Program
             if (line.Length == 0 || line.StartsWith("#")) continue;
             try
             {
-                if (!Run(line)) return 0;
+                if (!Run(line)) break;
             }
             catch (Exception e) when (e is FormatException || e is IndexOutOfRangeException || e is ArgumentException)
             {
@@ -67,7 +67,6 @@ public static class Program
                 Frames(Mathf.Max(1, Mathf.RoundToInt(F(a[1]) / FrameTime)));
                 break;
             case "quit":
-                Quit();
                 return false;
             default:
                 Console.WriteLine("? " + line);
@@ -135,9 +134,12 @@ public static class Program
         }
     }
 
+    /// <summary>The end of the program, whether typed or asked for by the game: as in Unity,
+    /// OnApplicationQuit, then every object destroyed.</summary>
     public static void Quit()
     {
         Engine.SendMessageToAll("OnApplicationQuit");
         Frames(1);
+        Engine.DestroyAll();
     }
 }

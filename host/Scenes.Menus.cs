@@ -29,6 +29,7 @@ public static partial class Scenes
         menu.labelPrefab = NewLabelPrefab();
 
         RectTransform scrollRect = Stretch("Scroller", root);
+        scrollRect.gameObject.AddComponent<Image>();    // the scroll area's raycast target, so a drag between buttons scrolls
         ScrollViewSnappable scroller = scrollRect.gameObject.AddComponent<ScrollViewSnappable>();
         scroller.window = Stretch("Window", scrollRect);
         scroller.content = UI("Content", scrollRect, Vector2.zero, Vector2.zero);

@@ -3,8 +3,9 @@ using UnityEngine;
 
 /// <summary>
 /// Lets the player look around the level with its orthographic camera: drag to pan, mouse wheel
-/// or pinch to zoom, the controller's move actions to pan and its zoom action to zoom. The view
-/// stays inside levelBounds; the part of the screen under the targets strip may hang outside.
+/// or pinch to zoom, the controller's move actions to pan and its zoom action (or the tvOS remote's
+/// double quick tap) to zoom. The view stays inside levelBounds; the part of the screen under the
+/// targets strip may hang outside.
 /// </summary>
 [RequireComponent(typeof(Camera))]
 public class CameraControls : MonoBehaviour
@@ -148,9 +149,15 @@ public class CameraControls : MonoBehaviour
 			transform.position += new Vector3(move.x, move.y, 0f);
 		}
 		if (ApplicationManager.currentInputType == InputType.Controller) {
+			Vector2 centre = new Vector2(cam.pixelWidth * 0.5f, cam.pixelHeight * 0.5f);
 			float zoom = input.GetAxis("Zoom");
 			if (zoom != 0f) {
-				ZoomAround(new Vector2(cam.pixelWidth * 0.5f, cam.pixelHeight * 0.5f), Mathf.Pow(1f + controllerZoomSpeed, -zoom * Time.deltaTime));
+				ZoomAround(centre, Mathf.Pow(1f + controllerZoomSpeed, -zoom * Time.deltaTime));
+			}
+			// The tvOS remote: a double quick tap zooms in by half, and from the closest view back
+			// out to the widest.
+			if (Application.platform == RuntimePlatform.tvOS && InGameControllerInterface.TvOSDoubleQuickTap()) {
+				ZoomAround(centre, cam.orthographicSize > minOrthographicSize ? 0.5f : maxOrthographicSize / minOrthographicSize);
 			}
 		}
 

@@ -57,13 +57,15 @@ public class Character : MonoBehaviour {
 	}
 
 	/// <summary>
-	/// Plays the animation from normalized time; a negative time uses the state's default start.
+	/// Plays the animation from normalized time (switching a stopped animator on); a negative time
+	/// uses the state's default start.
 	/// </summary>
 	public void PlayAnimation (CharacterAnimation animation, float time) {
 		currentAnimation = animation;
 		if (animator == null) {
 			return;
 		}
+		animator.enabled = true;
 		if (time < 0f) {
 			animator.Play(animation.stateName);
 		}

@@ -11,7 +11,8 @@ public class Inp
 {
     public static Inp ut = new Inp();
 
-    // A press shorter than this, that also moved less than quickTapDistance pixels, is a quick tap.
+    // A press shorter than this, that also moved less than quickTapDistance pixels and had no second
+    // finger on the screen, is a quick tap.
     const float quickTapTime = 0.4f;
     const float quickTapDistance = 150f;
 
@@ -30,7 +31,8 @@ public class Inp
     public bool firstDown { get { Refresh(); return down; } }
     public bool firstUp { get { Refresh(); return up; } }
     /// <summary>
-    /// In the release frame: the press was shorter and moved less than a quick tap allows.
+    /// In the release frame: the press was shorter and moved less than a quick tap allows, with one
+    /// finger only.
     /// </summary>
     public bool firstQuickTap { get { Refresh(); return up && !pastQuickTap; } }
     /// <summary>
@@ -148,7 +150,7 @@ public class Inp
         if (active)
         {
             historyCount++;
-            if (Time.unscaledTime - startTime >= quickTapTime || (position - startPosition).magnitude >= quickTapDistance)
+            if (Time.unscaledTime - startTime >= quickTapTime || (position - startPosition).magnitude >= quickTapDistance || Input.touchCount > 1)
             {
                 pastQuickTap = true;
             }

@@ -4,9 +4,9 @@ using UnityEngine;
 
 /// <summary>
 /// Plays sounds by name from its sound groups through a pool of AudioSources, keeps the player's
-/// volume, and mutes ambient sources that are far from the camera. The static API can be called
-/// before or without an instance: the volume and the ambient registry are static, and without an
-/// instance (so without groups) nothing plays.
+/// volume (heard through AudioListener.volume), and mutes ambient sources that are far from the
+/// camera. The static API can be called before or without an instance: the volume and the ambient
+/// registry are static, and without an instance (so without groups) nothing plays.
 /// </summary>
 public class SoundManager : MonoBehaviour
 {
@@ -21,12 +21,6 @@ public class SoundManager : MonoBehaviour
         public AudioClip[] clips = new AudioClip[0];
     }
 
-    class Voice
-    {
-        public AudioSource source;
-        public float volume; // the sound's own volume, before the player's volume
-    }
-
     public static SoundManager instance;
 
     public SoundGroup[] soundGroups = new SoundGroup[0];
@@ -36,7 +30,7 @@ public class SoundManager : MonoBehaviour
     static List<AmbientSource> ambientSources = new List<AmbientSource>();
     static HashSet<AmbientSource> distanceMutedSources = new HashSet<AmbientSource>();
 
-    List<Voice> voices = new List<Voice>();
+    List<AudioSource> voices = new List<AudioSource>();
 
     void Awake()
     {
@@ -48,6 +42,7 @@ public class SoundManager : MonoBehaviour
         }
         instance = this;
         DontDestroyOnLoad(gameObject);
+        ApplyVolume();
     }
 
     void Update()
@@ -112,7 +107,7 @@ public class SoundManager : MonoBehaviour
     }
 
     /// <summary>
-    /// Stores the player's volume and applies it to what plays now.
+    /// Stores the player's volume and applies it to everything heard.
     /// </summary>
     public static void SetVolume(float volume)
     {
@@ -136,7 +131,6 @@ public class SoundManager : MonoBehaviour
             if (source != null && !ambientSources.Contains(source))
             {
                 ambientSources.Add(source);
-                source.SetVolumeMultipier(MasterVolume());
             }
         }
         else
@@ -201,46 +195,24 @@ public class SoundManager : MonoBehaviour
             return null;
         }
 
-        Voice voice = instance.GetFreeVoice();
+        AudioSource voice = instance.GetFreeVoice();
         voice.volume = sound.GetVolume();
-        voice.source.transform.position = position;
-        voice.source.spatialBlend = spatialBlend;
-        voice.source.priority = priority;
-        voice.source.loop = false;
-        voice.source.clip = clip;
-        voice.source.volume = voice.volume * MasterVolume();
-        voice.source.Play();
+        voice.transform.position = position;
+        voice.spatialBlend = spatialBlend;
+        voice.priority = priority;
+        voice.loop = false;
+        voice.clip = clip;
+        voice.Play();
         return clip;
     }
 
     /// <summary>
-    /// The player's volume times the passing factor.
+    /// The player's volume times the passing factor, at the listener: every source is heard
+    /// through it, whatever volume the source sets itself.
     /// </summary>
-    static float MasterVolume()
-    {
-        return GetVolume() * volumeMultiplier;
-    }
-
     static void ApplyVolume()
     {
-        float volume = MasterVolume();
-        if (instance != null)
-        {
-            foreach (Voice voice in instance.voices)
-            {
-                if (voice.source != null)
-                {
-                    voice.source.volume = voice.volume * volume;
-                }
-            }
-        }
-        foreach (AmbientSource source in ambientSources)
-        {
-            if (source != null)
-            {
-                source.SetVolumeMultipier(volume);
-            }
-        }
+        AudioListener.volume = GetVolume() * volumeMultiplier;
     }
 
     SoundGroup FindGroup(string groupName)
@@ -274,19 +246,19 @@ public class SoundManager : MonoBehaviour
     /// <summary>
     /// A pooled source that is not playing, or a new one.
     /// </summary>
-    Voice GetFreeVoice()
+    AudioSource GetFreeVoice()
     {
-        foreach (Voice voice in voices)
+        foreach (AudioSource voice in voices)
         {
-            if (voice.source != null && !voice.source.isPlaying)
+            if (voice != null && !voice.isPlaying)
             {
                 return voice;
             }
         }
         GameObject go = new GameObject("Sound " + voices.Count);
         go.transform.SetParent(transform, false);
-        Voice added = new Voice { source = go.AddComponent<AudioSource>() };
-        added.source.playOnAwake = false;
+        AudioSource added = go.AddComponent<AudioSource>();
+        added.playOnAwake = false;
         voices.Add(added);
         return added;
     }

@@ -18,7 +18,7 @@ public class TriggerSequence : TriggerBehaviour
 		// runs event 0.
 		if (!this.loop && this.tapsBeforeStart > 0)
 		{
-			this.currentEvent = -this.tapsBeforeStart;
+			this.currentEvent = -1 - this.tapsBeforeStart;
 		}
 	}
 

@@ -170,6 +170,8 @@ namespace UnityEngine
 
     public sealed class AudioListener : Behaviour
     {
+        // What every source is heard at is its own volume times this.
+        public static float volume = 1f;
     }
 
     // Plays for the clip's length (divided by |pitch|) in game time; loops never end.

@@ -110,8 +110,7 @@ namespace UnityEngine
         /// <summary>Destroys every object and forgets scenes, their listeners, queues and time (for tests).</summary>
         public static void Reset()
         {
-            foreach (GameObject go in objects.ToArray())
-                if (!go.destroyed && go.transform.parentTransform == null) DestroyNow(go);
+            DestroyAll();
             objects.Clear(); pendingObjects.Clear(); pendingComponents.Clear();
             coroutines.Clear(); invokes.Clear(); destroyQueue.Clear(); loadQueue.Clear();
             loadedScenes.Clear(); sceneNames.Clear(); builders.Clear();
@@ -119,6 +118,14 @@ namespace UnityEngine
             SceneManager.ClearListeners();
             Time.time = 0f; Time.unscaledTime = 0f; Time.realtimeSinceStartup = 0f;
             Time.deltaTime = 0f; Time.timeScale = 1f; levelLoadTime = 0f;
+            AudioListener.volume = 1f; Application.quitRequested = false;
+        }
+
+        /// <summary>Destroys every object at once, as Unity does when the program ends.</summary>
+        public static void DestroyAll()
+        {
+            foreach (GameObject go in objects.ToArray())
+                if (!go.destroyed && go.transform.parentTransform == null) DestroyNow(go);
         }
 
         // ---- objects and lifecycle ----

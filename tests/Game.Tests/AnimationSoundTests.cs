@@ -118,11 +118,13 @@ public class AnimationSoundTests : GameTest
 
     // ---- job 15: hear the level ----
 
-    /// <summary>The pooled voices of the SoundManager that play now, as "clip@volume".</summary>
+    /// <summary>The pooled voices of the SoundManager that play now, as "clip@volume heard".</summary>
     static string Playing()
     {
-        return string.Join(" ", SoundManager.instance.GetComponentsInChildren<AudioSource>().Where(s => s.isPlaying).Select(s => s.clip.name + "@" + s.volume.ToString("0.##")));
+        return string.Join(" ", SoundManager.instance.GetComponentsInChildren<AudioSource>().Where(s => s.isPlaying).Select(s => s.clip.name + "@" + Heard(s).ToString("0.##")));
     }
+
+    internal static float Heard(AudioSource source) { return source.volume * AudioListener.volume; }
 
     static T Tappable<T>(string name, Vector3 position) where T : TriggerBehaviour
     {
@@ -244,6 +246,7 @@ public class AnimationSoundTests : GameTest
         ClickWorld(both.transform.position);
         Assert.Equal("Wave/Up/ArmUp,ArmUp", State(pointer));
         Assert.Equal("Wave/Up/ArmUp,ArmUp", State(still));
+        Assert.True(Plays(still.animator, "Wave") && still.animator.enabled);
         Assert.Equal(AnimatorCullingMode.AlwaysAnimate, still.animator.cullingMode);
         ClickWorld(both.transform.position);
         Assert.Equal("PointLeft/Forward/ArmDown,ArmDown", State(pointer));
@@ -330,17 +333,23 @@ public class AnimationSoundTests : GameTest
         play.Play();
         AmbientSource ambient = Ambient(0f);
         AudioSource loop = ambient.GetComponent<AudioSource>();
+        AudioSource always = Ambient(-14f, disregardDistance: true).GetComponent<AudioSource>();
         Program.Frames(1);
         Assert.Equal("Toot@0.4", Playing());
-        Assert.Equal(0.4f, loop.volume, 3);
+        Assert.Equal((0.4f, 0.4f), (Heard(loop), Heard(always)));
+        ambient.FadeIn(0.1f);
+        Program.Frames(10);
+        Assert.Equal(0.4f, Heard(loop), 3);
 
         SoundManager.SetVolumeMultiplier(0.5f);
         Assert.Equal("Toot@0.2", Playing());
-        Assert.Equal(0.2f, loop.volume, 3);
+        Assert.Equal(0.2f, Heard(loop), 3);
+        SoundManager.SetVolumeMultiplier(0f);
+        Assert.Equal(0f, Heard(always));
         SoundManager.SetVolumeMultiplier(1f);
         SoundManager.SetVolume(1f);
         Assert.Equal("Toot@0.8", Playing());
-        Assert.Equal(0.8f, loop.volume, 3);
+        Assert.Equal(0.8f, Heard(loop), 3);
 
         SoundManager.SetVolume(0.3f);
         Restart();

@@ -192,5 +192,18 @@ public class ControllerTests : GameTest, IDisposable
         Assert.Equal("inScroll", State);
         Joy("A");
         Assert.Equal("inGame", State);
+
+        // A double quick tap on the remote zooms in around the centre, and from the closest view out.
+        string sizes = "";
+        for (int i = 0; i < 6; i++)
+        {
+            foreach (TouchPhase phase in new[] { TouchPhase.Began, TouchPhase.Ended })
+            {
+                Input.SetTouches(new Touch { fingerId = 0, position = new Vector2(960f, 540f), phase = phase });
+                Program.Frames(2);
+            }
+            sizes += Camera.main.orthographicSize.ToString("0.#") + " ";
+        }
+        Assert.Equal("5 2.5 2.5 2 2 9 ", sizes);
     }
 }

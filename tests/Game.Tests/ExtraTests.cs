@@ -238,9 +238,10 @@ public class ExtraTests : GameTest
         Wait(1f);
         ClickWorld(Scenes.TargetPositions[0]);
         Assert.Contains("\"found\":true", ReadData("targets.data"));
+        white = Find<ScreenFade>().image;
         Program.Quit();
         Assert.DoesNotContain("\"found\":true", ReadData("targets.data"));
-        Assert.True(Find<ScreenFade>().image.enabled);
+        Assert.True(white.enabled);
     }
 
     [Fact]

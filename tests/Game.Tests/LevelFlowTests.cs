@@ -82,6 +82,21 @@ public class LevelFlowTests : GameTest
         Program.Frames(60);
         Assert.Equal("JungleTutorial", ActiveScene);
         Assert.True(SceneManager.GetSceneByName("Additive-InGame").isLoaded);
+
+        // A drag between the buttons scrolls. The Quit button ends the program as the host ends it;
+        // the menu then stores the version played.
+        LevelManager.LoadMenu();
+        Program.Frames(60);
+        ScrollViewSnappable scroller = Object.FindObjectOfType<LevelSelectionInterface>().scroller;
+        string centred = scroller.GetRectClosestToCenter().name;
+        Program.Drag(1550f, 700f, 750f, 700f);
+        Program.Frames(60);
+        Assert.Equal(centred + ">DryLands", centred + ">" + scroller.GetRectClosestToCenter().name);
+        PlayerPrefs2.SetString("LastPlayedVersion", "0.5");
+        ClickButton("Quit");
+        Assert.False(Program.Run("wait 1"));
+        Program.Quit();
+        Assert.Equal(Application.version, PlayerPrefs2.GetString("LastPlayedVersion", ""));
         Assert.Equal("", Errors);
     }
 

@@ -165,6 +165,20 @@ public class PlayTests : GameTest
         Boot();
         Assert.Equal(view, Camera.main.transform.position);
         Assert.Equal(5f / 1.2f, Camera.main.orthographicSize, 4);
+
+        // A quick pinch spreading from 200 to 300 px zooms in and finds nothing under its first finger.
+        Run(120);
+        Vector3 under = Screen(Target(1).transform.position);
+        for (int i = 0; i <= 11; i++)
+        {
+            float half = 100f + 50f * Mathf.Min(i, 10) / 10f;
+            TouchPhase phase = i == 0 ? TouchPhase.Began : i == 11 ? TouchPhase.Ended : TouchPhase.Moved;
+            Input.SetTouches(new Touch { fingerId = 0, position = new Vector2(under.x + 100f - half, under.y), phase = phase },
+                new Touch { fingerId = 1, position = new Vector2(under.x + 100f + half, under.y), phase = phase });
+            Run(1);
+        }
+        Assert.Equal(5f / 1.2f / 1.5f, Camera.main.orthographicSize, 3);
+        Assert.False(Target(1).wasFound);
     }
 
     [Fact]

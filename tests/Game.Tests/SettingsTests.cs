@@ -75,7 +75,7 @@ public class SettingsTests : GameTest
         Assert.Equal("Japanese", LocalizationManager.CurrentLanguage);
         AudioClip clip = SoundManager.PlayInterfaceSound(new Sound("Toot"));
         AudioSource source = Array.Find(Object.FindObjectsOfType<AudioSource>(), a => a.clip == clip && a.isPlaying);
-        Assert.Equal(0.25f, source.volume, 2);
+        Assert.Equal(0.25f, AnimationSoundTests.Heard(source), 2);
         Assert.Equal("", Errors);
     }
 

@@ -316,10 +316,10 @@ public class TriggerTests : GameTest
         int[] n = new int[6];
         GameObject looped = Prop("Looped", -6f, 2f), once = Prop("Once", -4.5f, 2f);
         TriggerSequence loop = Add<TriggerSequence>(looped, t => { t.loop = true; t.eventSequence = new[] { Counting(n, 0), Counting(n, 1), Counting(n, 2) }; });
-        Add<TriggerSequence>(once, t => { t.tapsBeforeStart = 1; t.eventSequence = new[] { Counting(n, 3), Counting(n, 4) }; });
+        Add<TriggerSequence>(once, t => { t.tapsBeforeStart = 3; t.eventSequence = new[] { Counting(n, 3), Counting(n, 4) }; });
         Show(looped); Show(once);
         for (int i = 0; i < 4; i++) { Tap(looped); Tap(once); }
-        Assert.Equal(new[] { 2, 1, 1, 1, 1, 0 }, n);
+        Assert.Equal(new[] { 2, 1, 1, 1, 0, 0 }, n);
         Assert.Equal(1f / 3f, loop.currentValue, 4);
 
         // A switch flips between 0 and 1 and sends it; a sprite swap steps and wraps, or stops at its end.
