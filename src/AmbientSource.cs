@@ -33,6 +33,7 @@ public class AmbientSource : MonoBehaviour
 
 	bool isFadingVolume;
 	bool isFadingPitch;
+	Coroutine volumeFade, pitchFade;
 
 	public bool disregardDistanceMuting;
 	bool distanceMuted = false;
@@ -208,20 +209,20 @@ public class AmbientSource : MonoBehaviour
 
 	public void FadeIn(float fadeTime = 1)
 	{
-		StopAllCoroutines();
-		StartCoroutine(FadeVolume(originalVolume, fadeTime));
+		if(volumeFade != null) StopCoroutine(volumeFade);
+		volumeFade = StartCoroutine(FadeVolume(originalVolume, fadeTime));
 	}
 
 	public void FadeOutToZeroInTime(float fadeTime = 1)
 	{
-		StopAllCoroutines();
-		StartCoroutine(FadeVolume(0, fadeTime));
+		if(volumeFade != null) StopCoroutine(volumeFade);
+		volumeFade = StartCoroutine(FadeVolume(0, fadeTime));
 	}
 
 	public void FadeOutInHalfASecondToVolume(float volume)
 	{
-		StopAllCoroutines();
-		StartCoroutine(FadeVolume(volume, 0.5f));
+		if(volumeFade != null) StopCoroutine(volumeFade);
+		volumeFade = StartCoroutine(FadeVolume(volume, 0.5f));
 	}
 
 	IEnumerator FadeVolume(float endVolume, float fadeTime)
@@ -239,8 +240,8 @@ public class AmbientSource : MonoBehaviour
 
 	public void FadePitchInHalfASecond(float pitch)
 	{
-		StopAllCoroutines();
-		StartCoroutine(FadePitch(pitch, 0.5f));
+		if(pitchFade != null) StopCoroutine(pitchFade);
+		pitchFade = StartCoroutine(FadePitch(pitch, 0.5f));
 	}
 
 	IEnumerator FadePitch(float endPitch, float fadeTime)

@@ -125,14 +125,18 @@ public class AnimatableInterfacePanel : MonoBehaviour
   }
 
   /// <summary>
-  /// The safe-area gap is read only here, so call this again whenever the safe area may have
-  /// changed.
+  /// positionAtZero and the safe-area gap are read only here, so call this again whenever either
+  /// may have changed.
   /// </summary>
   public void RecalculatePosition()
   {
     if (safeAreaCompensation != Edge.None)
     {
       compensatedPositionAtZero = GetCompensatedPosition(positionAtZero);
+    }
+    else
+    {
+      compensatedPositionAtZero = positionAtZero;
     }
     Set(animatablePosition);
   }

@@ -62,8 +62,11 @@ public class CharacterPopper : MonoBehaviour
 
 	void ShowOne()
 	{
-		// Shuffling and then taking index 0 picks a random character. The hidden list must not be
-		// empty.
+		// Shuffling and then taking index 0 picks a random character, if any is hidden.
+		if(hidden.Count == 0)
+		{
+			return;
+		}
 		ListTools.Shuffle(hidden);
 		shown.Add(hidden[0]);
 		Show(hidden[0]);

@@ -26,7 +26,7 @@ public class CountdownTimer : MonoBehaviour
 
 		if(Input.GetKeyDown(KeyCode.KeypadMinus))
 		{
-			secondsLeft -= 10;
+			secondsLeft = Mathf.Max(secondsLeft - 10, 0f);
 		}
 
 		// Once below zero the display freezes on "any time now!!!". Pressing plus resumes it, for

@@ -143,6 +143,10 @@ public class CustomCursor : MonoBehaviour
 
 	public static void SetCursor(string state)
 	{
+        if(instance == null)
+        {
+            return;
+        }
         SetCursor(GetState(state));
 	}
 

@@ -45,9 +45,9 @@ public class FakeSpriteLoader : MonoBehaviour
 		allSprites = new List<SpriteRenderer>(FindObjectsOfType<SpriteRenderer>());
 		for(int i=allSprites.Count-1; i>=0; i--)
 		{
-			// Layer 5 is Unity's built-in UI layer. Sprites on it, and those with sortingLayerID
-			// above 4, are left alone.
-			if(allSprites[i].gameObject.layer == 5 || allSprites[i].sortingLayerID > 4)
+			// Layer 5 is Unity's built-in UI layer. Sprites on it, and those on a sorting layer
+			// after the fifth, are left alone.
+			if(allSprites[i].gameObject.layer == 5 || SortingLayer.GetLayerValueFromID(allSprites[i].sortingLayerID) > 4)
 			{
 				allSprites.RemoveAt(i);
 			}

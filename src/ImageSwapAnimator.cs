@@ -26,7 +26,7 @@ public class ImageSwapAnimator : ValueBehaviour
 
     private void OnEnable() {
         image = GetComponent<Image>();
-        if(randomFrameOrder)ShuffleSprites();
+        if(randomFrameOrder && frames != null && frames.Length > 0)ShuffleSprites();
         
         if(playing) Play();
         // Applied after Play, which resets timer to 0. The offset is up to one frame interval, so
@@ -100,7 +100,7 @@ public class ImageSwapAnimator : ValueBehaviour
 
     void ShuffleSprites() {
         // Reshuffles until the first frame differs from the previous last one, so a loop boundary
-        // doesn't show the same sprite twice. A single frame skips the retry.
+        // doesn't show the same sprite twice. A single frame, or frames all the same, skip the retry.
         Sprite preUpdateLast = frames[frames.Length-1];
         do{
             for (int i = 0; i < frames.Length; i++)
@@ -110,7 +110,7 @@ public class ImageSwapAnimator : ValueBehaviour
                 frames[rnd] = frames[i];
                 frames[i] = temp;
             }
-        }while(frames.Length > 1 && frames[0] == preUpdateLast);
+        }while(frames.Length > 1 && frames[0] == preUpdateLast && System.Array.Exists(frames, frame => frame != preUpdateLast));
     }
 
     void Update()

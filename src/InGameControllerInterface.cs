@@ -485,7 +485,7 @@ public class InGameControllerInterface : MonoBehaviour
         }
 
         // Reapplies the current animation position with the new endpoints.
-        instance.controlHintsAnimatable.Set(instance.controlHintsAnimatable.currentAnimatablePosition);
+        instance.controlHintsAnimatable.RecalculatePosition();
     }
 
     /// <summary>

@@ -195,7 +195,7 @@ public class InteractionManager : MonoBehaviour {
             if (triggersOnDown[i] == null)
             {
                 triggersOnDown.RemoveAt(i);
-                break;
+                continue;
             }
 
             if(triggersOnDown[i].enabled)
@@ -257,6 +257,8 @@ public class InteractionManager : MonoBehaviour {
         public void StartAtPosition(Vector3 position) {
             if(Random.value > 0.5f)
                 transform.localScale = new Vector3(-1, 1, 1);
+            else
+                transform.localScale = Vector3.one;
             transform.position = position;
             animator.Play();
         }

@@ -13,7 +13,7 @@ public class InteractionRequirementDual : InteractionRequirement
         if (valueMustBeInside)
             return (val >= triggerRange.x && val <= triggerRange.y) || (val >= triggerRange2.x && val <= triggerRange2.y);
         else
-            return (val <= triggerRange.x || val >= triggerRange.y) && (val <= triggerRange2.x || val >= triggerRange2.y);
+            return (val < triggerRange.x || val > triggerRange.y) && (val < triggerRange2.x || val > triggerRange2.y);
     }
 
     [InspectorButton]

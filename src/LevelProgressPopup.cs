@@ -41,15 +41,16 @@ public class LevelProgressPopup : MonoBehaviour
         // starts offscreen in either orientation. Re-applying the current position makes a resize
         // take effect at once.
         panel.positionAtZero = new Vector2(0f,  -CanvasHelper.GetReferenceResolution().y / 2f - 400f);
-        panel.Set(panel.currentAnimatablePosition);
+        panel.RecalculatePosition();
     }
 
     public void Open(bool foundAll = false, bool completedChallenge = false, bool goToNextLevel = false)
     {
         panel.gameObject.SetActive(true);
-        // LoadLevel reads this flag later, so the button's destination is fixed when the popup
+        // LoadLevel reads these flags later, so the button's destination is fixed when the popup
         // opens.
         this.loadNextLevel = goToNextLevel;
+        loadCredits = false;
 
         // Find and show level preview
         if (loadNextLevel)
@@ -137,8 +138,7 @@ public class LevelProgressPopup : MonoBehaviour
 
     public void OpenForGameCompleted()
     {
-        // This flag is never cleared, so once it is set LoadLevel always goes to the credits from
-        // this instance.
+        // Open clears this flag again.
         loadCredits = true;
         panel.gameObject.SetActive(true);
         headerLabel.SetTerm("Interface/CompletedTheGame");

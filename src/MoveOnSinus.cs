@@ -43,12 +43,12 @@ public class MoveOnSinus : ValueBehaviour {
 		if (addRandomOffset) {
 			currentValue = Random.value;
 			loopTime *= Random.Range(0.8f,1.2f);
-			float result = Mathf.Sin(currentValue * Mathf.PI * 2f);
-			// Offsets the start to match the random phase, because Update applies only changes in
-			// the sine.
-			localPosition = new Vector3(localPosition.x + dir.x * result,localPosition.y + dir.y * result,0f);
-			myTransform.localPosition = localPosition;
 		}
+		float result = Mathf.Sin(currentValue * Mathf.PI * 2f);
+		// Offsets the start to match the start or random phase, because Update applies only changes
+		// in the sine.
+		localPosition = new Vector3(localPosition.x + dir.x * result,localPosition.y + dir.y * result,0f);
+		myTransform.localPosition = localPosition;
 		if (flipSpriteOnEnds) {
 			sr = GetComponent<SpriteRenderer>();
 			flippedOnStart = sr.flipX;

@@ -25,7 +25,7 @@ public class NotLocalizedPopup : MonoBehaviour
         // Same offscreen parking as LevelProgressPopup: half the reference height plus 400 below
         // the centre.
         this.panel.positionAtZero = new Vector2(0f, -CanvasHelper.GetReferenceResolution().y / 2f - 400f);
-        this.panel.Set(panel.currentAnimatablePosition);
+        this.panel.RecalculatePosition();
     }
 
     private void OnEnable()

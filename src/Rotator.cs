@@ -64,7 +64,7 @@ public class Rotator : ValueBehaviour
         {
           rotationT -= Mathf.PI * 2f;
         }
-        currentValue = rotationT / Mathf.PI * 2f;
+        currentValue = rotationT / (Mathf.PI * 2f);
         // The swing is ±sineAngle/2 around the base offset. For example, sineAngle 60 swings 30°
         // each side.
         float angleDiff = (baseAngle - spriteAngle) * (clockwise ? -1f : 1f) + sineAngle * (Mathf.Sin(rotationT) / 2f);

@@ -24,6 +24,7 @@ public class SaveGame
   private LevelSessionDataContainer sessionData;
   private FindableDataContainer findableData;
   private AchievementDataContainer achievementData;
+  private bool readFailed;
 
   private static SaveGame instance
   {
@@ -81,7 +82,7 @@ public class SaveGame
     }
 
     // Any container that could not be loaded is replaced by an empty one, and the files are
-    // rewritten.
+    // rewritten, unless a file could not be read (see Save).
     bool needsSave = false;
 
     // load all targets
@@ -128,10 +129,14 @@ public class SaveGame
 
   /// <summary>
   /// Compact ToJson output has no line breaks, which Load relies on because it reads only the first
-  /// line. Write errors are logged and the in-memory data is kept.
+  /// line. Write errors are logged and the in-memory data is kept. Once a save file could not be
+  /// read, nothing is written, so the progress in it is not replaced.
   /// </summary>
   private void Save<T>(T data, string relativePath)
   {
+    if (readFailed)
+      return;
+
     string json = JsonUtility.ToJson(data);
 
     try
@@ -171,6 +176,7 @@ public class SaveGame
       }
       catch (Exception e)
       {
+        readFailed = true;
         Debug.LogError(e.ToString());
       }
     }
@@ -802,9 +808,9 @@ public class SaveGame
   }
 
   /// <summary>
-  /// Throws if the level has no session entry. Only the found flags of the given set are cleared.
-  /// Unlocked, visited, timeSpent, cameraPosition and forceAllFound are kept, and nothing is
-  /// written to disk.
+  /// Throws if the level has no session entry. Only the found flags of the given set are cleared,
+  /// and forceAllFound, so that VerifyFindables does not mark them found again. Unlocked, visited,
+  /// timeSpent and cameraPosition are kept, and nothing is written to disk.
   /// </summary>
   public static void ResetLevel(string levelName, Findable.Set set)
   {
@@ -826,6 +832,7 @@ public class SaveGame
     session.cameraOrthographicSize = 0;
     session.challengeCompleted = false;
     session.SetEnoughFound(set, false);
+    session.forceAllFound = false;
     // Recorded so that MergeSaveData keeps the later reset when saves are merged.
     instance.sessionData.lastResetTimeUtc = DateTimeOffset.UtcNow;
   }

@@ -133,6 +133,7 @@ public class ScreenFade : MonoBehaviour {
         instance.image.color = instance.white;
         instance.currentAlpha = 1f;
         instance.image.enabled = true;
+        SoundManager.SetVolumeMultiplier(0f);
     }
 
     /// <summary>

@@ -60,6 +60,12 @@ public class ScrollViewSnappable : MonoBehaviour
 		
 	void OnDisable()
 	{
+		// The release that re-enables the buttons will not come to a disabled view.
+		if (isDragging) {
+			for (int i = 0; i < buttonsInScrollView.Length; i++) {
+				buttonsInScrollView [i].interactable = true;
+			}
+		}
 		isDragging = false;
 	}
 
@@ -431,6 +437,9 @@ public class ScrollViewSnappable : MonoBehaviour
 	public void AnimateScrollToNeightbor(bool left) {
 		requireControllerReset = true;
 		RectTransform closestRectTransform = GetRectClosestToCenter ();
+		if (closestRectTransform == null) {
+			return;
+		}
 		RectTransform neightborRectTransform = GetRectActiveNeightbor (closestRectTransform, left);
 
 		// We found a different, reachable rect

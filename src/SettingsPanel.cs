@@ -96,6 +96,10 @@ public class SettingsPanel : MonoBehaviour {
 	}
 
 	void OnEnable () {
+		// The timeout stops while the panel is closed, so a pending update starts it again.
+		if(isUpdating) {
+			StartCoroutine(ResetUpdateLanguageLabel());
+		}
 		volumeSlider.value = SoundManager.GetVolume();
 		// The slider works in 0..1; InverseLerp maps the stored 0.01..0.4 value onto it, so the
 		// 0.2 default shows at about 0.49. These bounds must match the Lerp in
@@ -633,11 +637,12 @@ public class SettingsPanel : MonoBehaviour {
 	}
 
 	/// <summary>
-	/// Removes the static listeners added in Awake so they no longer call this object once it is
-	/// destroyed.
+	/// Removes the static listeners added in Awake, and a pending language update's, so they no
+	/// longer call this object once it is destroyed.
 	/// </summary>
 	private void OnDestroy () {
 		CanvasHelper.OnResolutionOrOrientationChanged.RemoveListener(OnResolutionChange);
 		ApplicationManager.onInputTypeChange.RemoveListener(OnInputTypeChange);
+		LocalizationManager.OnLocalizeEvent -= OnLanguageUpdate;
 	}
 }

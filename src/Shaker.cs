@@ -36,7 +36,7 @@ public class Shaker : ValueBehaviour
       timer -= spf;
       // The offset is measured from the start position. With currentValue 1 it spans ±half the
       // intensity on each axis.
-      myTransform.localPosition = startPosition - (Vector3)shakeIntensity * 0.5f + new Vector3(
+      myTransform.localPosition = startPosition - (Vector3)shakeIntensity * 0.5f * currentValue + new Vector3(
         Random.value * shakeIntensity.x * currentValue,
         Random.value * shakeIntensity.y * currentValue,
         0f

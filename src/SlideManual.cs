@@ -63,7 +63,7 @@ public class SlideManual : ValueBehaviour
     val = invertedValue ? 1f - val : val;
     // Subtracting the initial line point makes the start position correspond to the start value.
     transform.localPosition = startLocalPosition - offsetToLine + Vector3.Lerp(point0Red, point1Green, val);
-    onValueSet.Invoke(val);
+    onValueSet.Invoke(currentValue);
   }
 
   public void ChangeValue(float direction)

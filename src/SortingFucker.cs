@@ -37,9 +37,12 @@ public class SortingFucker : MonoBehaviour
 		{
 			for(int i=0;i<everything.Length;i++)
 			{
-				// Every renderer found here needs an entry stored during flattening. A renderer
-				// created since then has none, and the lookup throws.
-				everything[i].sortingOrder = sortedObjects[everything[i]];
+				// A renderer created since flattening has no entry and keeps its order.
+				int order;
+				if(sortedObjects.TryGetValue(everything[i], out order))
+				{
+					everything[i].sortingOrder = order;
+				}
 			}
 			sortedObjects.Clear();
 			sortFucked = false;

@@ -121,8 +121,9 @@ public class SpriteSwapAnimator : ValueBehaviour
     currentFrame = 0;
     currentValue = 1f;
     playing = true;
-    // If the first frame matches the original sprite, it is skipped so starting is visible.
-    if (setOriginalSpriteOnStop && frames[currentFrame] == originalSprite)
+    // If the first frame matches the original sprite, it is skipped so starting is visible, unless
+    // it is the only frame.
+    if (setOriginalSpriteOnStop && frames.Length > 1 && frames[currentFrame] == originalSprite)
     {
       currentFrame = 1;
     }
@@ -192,7 +193,7 @@ public class SpriteSwapAnimator : ValueBehaviour
         frames[swapIndex] = frames[i];
         frames[i] = spriteSwap;
       }
-    } while (frames.Length > 1 && frames[0] == lastSprite);
+    } while (frames.Length > 1 && frames[0] == lastSprite && System.Array.Exists(frames, frame => frame != lastSprite));
   }
 
   void Update()

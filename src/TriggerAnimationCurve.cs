@@ -130,7 +130,8 @@ public class TriggerAnimationCurve : TriggerBehaviour
 		}
 
 		//final send of value
-		sendValue.Invoke (sendValueChange ? v - lastV : v);
+		if (!sendValueChange)
+			sendValue.Invoke (v);
 		isPlaying = false;
 
 		if (forward)

@@ -43,7 +43,7 @@ public class TriggerDelayedScriptEvent : TriggerBehaviour
 		{
 			return false;
 		}
-		if (Time.time < this.lastTrigger + this.delay)
+		if (this.lastTrigger != 0f && Time.time < this.lastTrigger + this.delay)
 		{
 			return false;
 		}

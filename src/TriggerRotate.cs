@@ -90,6 +90,7 @@ public class TriggerRotate : TriggerBehaviour
 			// Placeholder angle. Update overwrites it with the stick angle when the stick leaves
 			// the dead zone.
 			this.previousTouchAngle = -12345f;
+			this.insideJoystickDeadzone = true;
 		}
 		else
 		{

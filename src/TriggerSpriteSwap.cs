@@ -61,7 +61,7 @@ public class TriggerSpriteSwap : TriggerBehaviour
   public void ResetToFirstFrame()
   {
     currentSpriteId = 0;
-    GetComponent<SpriteRenderer>().sprite = sprites[currentSpriteId];
+    spriteRenderer.sprite = sprites[currentSpriteId];
 
     // The value runs from 0 to 1 across the frames. With 5 sprites, frame 2 gives 2/4 = 0.5.
     currentValue = currentSpriteId / (float)(sprites.Length - 1); // 0 - 1

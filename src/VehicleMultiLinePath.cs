@@ -196,6 +196,8 @@ public class VehicleMultiLinePath : MonoBehaviour
 		{
 			myTransform.position = multiLinePath.linePaths[0].higherPointWorldSpace;
 		}
+		currentPathId = 0;
+		offsetToLine = Vector3.zero;
 	}
 
 	public Vector2 GetMoveDirection()

@@ -233,6 +233,7 @@ namespace UnityEngine
             return StartCoroutine((IEnumerator)Engine.FindMethod(GetType(), methodName, 0).Invoke(this, null));
         }
         public void StopAllCoroutines() { Engine.StopCoroutines(this, c => true); }
+        public void StopCoroutine(Coroutine routine) { Engine.StopCoroutines(this, c => c == routine); }
         public void Invoke(string methodName, float time) { Engine.AddInvoke(this, methodName, time, -1f); }
     }
 

@@ -201,6 +201,8 @@ namespace UnityEngine
         public static int NameToID(string name) { int i = names.IndexOf(name); return i < 0 ? 0 : i; }
         public static string IDToName(int id) { return IsValid(id) ? names[id] : ""; }
         public static bool IsValid(int id) { return id >= 0 && id < names.Count; }
+        // The layers' order; here a layer's ID is its place in that order.
+        public static int GetLayerValueFromID(int id) { return IsValid(id) ? id : 0; }
     }
 
     public sealed class Sprite : Object

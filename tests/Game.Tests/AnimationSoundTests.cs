@@ -213,6 +213,23 @@ public class AnimationSoundTests : GameTest
         // A picture flipbook reshuffles its later frames too: some cycle keeps the first frame in a new order.
         Assert.True(orders.Skip(1).Where((o, i) => o[0] == orders[i][0] && o != orders[i]).Any());
 
+        // Frames all alike are shown as they are; a single frame to restore on stop still plays.
+        GameObject alike = Engine.CreatePrefab("Alike");
+        SpriteSwapAnimator same = alike.AddComponent<SpriteSwapAnimator>();
+        same.spriteRenderer = alike.AddComponent<SpriteRenderer>();
+        same.frames = new[] { abc[1], abc[1] };
+        same.randomFrameOrder = true;
+        same = Spawn<SpriteSwapAnimator>(alike, Vector3.zero);
+        Assert.Equal("BBBB", Sample(4, () => same.spriteRenderer.sprite.name));
+        images.frames = new[] { abc[1], abc[1] };
+        Assert.Equal("B", Spawn<Image>(picture, Vector3.zero).sprite.name);
+        same.frames = new[] { abc[1] };
+        same.setOriginalSpriteOnStop = true;
+        same.enabled = false;
+        same.enabled = true;
+        Assert.True(same.playing);
+        Assert.Equal("", Errors);
+
         GameObject prefab = Engine.CreatePrefab("Flag");
         SpriteRenderer flag = prefab.AddComponent<SpriteRenderer>();
         SpriteFlipAnimator flip = prefab.AddComponent<SpriteFlipAnimator>();
@@ -350,6 +367,12 @@ public class AnimationSoundTests : GameTest
         SoundManager.SetVolume(1f);
         Assert.Equal("Toot@0.8", Playing());
         Assert.Equal(0.8f, Heard(loop), 3);
+        // A pitch fade leaves a running volume fade to end.
+        ambient.FadeOutToZeroInTime(0.5f);
+        Program.Frames(5);
+        ambient.FadePitchInHalfASecond(1.2f);
+        Program.Frames(40);
+        Assert.Equal((0f, 1.2f), (loop.volume, loop.pitch));
 
         SoundManager.SetVolume(0.3f);
         Restart();

@@ -139,6 +139,14 @@ public class ControllerTests : GameTest, IDisposable
         pad.SetButton("A", false);
         Program.Frames(2);
         Assert.True(Target(2).wasFound);
+
+        // A phone, started afresh, has no cursor to set.
+        Restart();
+        CustomCursor.instance = null;
+        Application.platform = RuntimePlatform.Android;
+        Boot();
+        CustomCursor.SetCursor("CursorHeld");
+        Assert.True(CustomCursor.instance == null);
     }
 
     [Fact]
@@ -192,6 +200,20 @@ public class ControllerTests : GameTest, IDisposable
         Assert.Equal("inScroll", State);
         Joy("A");
         Assert.Equal("inGame", State);
+
+        // With the options open, a swipe along the strip closes them and hands the remote to the strip.
+        TargetInfo.instance.OpenOptions();
+        Program.Frames(30);
+        foreach (float x in new[] { 1400f, 1399f, 1398f, 1000f })
+        {
+            Input.SetTouches(new Touch { fingerId = 0, position = new Vector2(x, 540f), phase = x == 1400f ? TouchPhase.Began : TouchPhase.Moved });
+            Program.Frames(1);
+        }
+        Input.SetTouches();
+        Program.Frames(20);
+        Assert.Equal("inScroll", State);
+        Assert.Equal("", Errors);
+        Joy("A");
 
         // A double quick tap on the remote zooms in around the centre, and from the closest view out.
         string sizes = "";

@@ -263,6 +263,9 @@ public class ExtraTests : GameTest
         Assert.Equal("any time now!!!", timer.timerText.text);
         Keys(KeyCode.KeypadPlus);
         Assert.Equal("00m, 59s", timer.timerText.text);
+        // Counted down past zero by the keypad, the show starts too.
+        for (int i = 0; i < 6; i++) Keys(KeyCode.KeypadMinus);
+        Assert.Equal("any time now!!!", timer.timerText.text);
     }
 
     // ---- job 21: developer tools ----
@@ -296,6 +299,7 @@ public class ExtraTests : GameTest
 
         Keys(KeyCode.LeftControl, KeyCode.Return);
         Assert.Equal(TargetsPanel.PanelPosition.Left, TargetsPanel.instance.currentTargetsPanelPosition);
+        Assert.Equal(new Vector2(600f, 20f), ((RectTransform)Find<InGameControllerInterface>().controlHintsAnimatable.transform).anchoredPosition);
         Keys(KeyCode.LeftControl, KeyCode.H);
         Assert.True(Sett.ings.hideInterface);
         Wait(1f);

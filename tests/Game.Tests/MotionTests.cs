@@ -205,6 +205,15 @@ public class MotionTests : GameTest
         Assert.False(car.drive);
         Assert.Equal(3, carEnds());
         Assert.InRange(X(car), -2.1f, -1.9f);
+        // Put on a new chain, the car starts on its first segment, on the line.
+        var lane = Add<MultiLinePath>("Lane");
+        lane.linePaths = new List<LinePath> { Line(-6f, 3f, -2f, 3f, lane.transform) };
+        Live();
+        car.SetPathAndTeleport(lane);
+        car.SetDrive(true);
+        Seconds(0.5f);
+        Assert.Equal(-4f, X(car), 2);
+        Assert.Equal(3f, Y(car), 3);
 
         pausing.ToggleDriving(true);
         Until(() => pausing.speed == 0f);
@@ -345,6 +354,7 @@ public class MotionTests : GameTest
         Assert.Equal(2f, stretcher.transform.localScale.y, 3);
         Program.Frames(30);
         Assert.Equal(-0.5f, Y(buoy), 3);
+        Assert.Equal(0.75f, swing.currentValue, 2);
         Assert.Equal(1f, stretcher.transform.localScale.y, 3);
         Assert.True(Mathf.Abs(X(shaker) - 4f) <= 0.1f && Mathf.Abs(Y(shaker) - 2f) <= 0.1f && X(shaker) != 4f);
         Program.Frames(15);
@@ -359,6 +369,10 @@ public class MotionTests : GameTest
         Assert.InRange(Mathf.DeltaAngle(0f, swing.transform.eulerAngles.z), 29f, 30f);
         slide.SetNormalizedPosition(-0.25f);
         Assert.Equal(-1.5f, X(slide), 3);
+        // Without shaking, the thing rests where it started.
+        shaker.SetShakeIntensity(0f);
+        Program.Frames(10);
+        Assert.Equal(new Vector3(4f, 2f, 0f), shaker.transform.position);
         Assert.Equal("", Errors);
     }
 

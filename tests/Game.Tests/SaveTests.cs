@@ -125,6 +125,27 @@ public class SaveTests : GameTest
         Assert.False(SaveGame.GetLevelEnoughFound("JungleTutorial", Findable.Set.One));
         Assert.False(SaveGame.GetLevelCompleted("JungleTutorial", Findable.Set.One));
         Assert.True(SaveGame.GetLevelUnlocked("JungleTutorial") && SaveGame.GetLevelVisited("JungleTutorial"));
+
+        // An auto-solved level stays reset when it is verified again.
+        SaveGame.ForceAllFoundInLevel("JungleTutorial");
+        SaveGame.ResetLevel("JungleTutorial", Findable.Set.One);
+        SaveGame.VerifyFindables("JungleTutorial");
+        Assert.Equal(0, SaveGame.GetFindablesFoundCount("JungleTutorial", Findable.Set.One));
+    }
+
+    [Fact]
+    public void ASaveFileThatCannotBeReadIsNotOverwritten()
+    {
+        string saved = "{\"findableData\":[" + Find("Jungle", "Target1", true) + "]}";
+        WriteSave(saved, null);
+        using (new FileStream(Path.Combine(dataPath, "targets.data"), FileMode.Open, FileAccess.Read, FileShare.None))
+        {
+            Boot();
+        }
+        Assert.Contains("IOException", Errors);
+        Findable.targets[0].wasFound = true;
+        SaveGame.SaveAllData();
+        Assert.Equal(saved, ReadData("targets.data"));
     }
 
     [Fact]

@@ -127,6 +127,21 @@ public class TriggerTests : GameTest
         b.triggerWhileHolding = true;
         Hold(button.transform.position, 10);
         Assert.Equal(12, presses);
+
+        // A trigger destroyed while pressed keeps no other from its release.
+        GameObject crate = Prop("Crate", -3.5f, 3.5f);
+        Probe released = NewProbe();
+        Add<TriggerScriptEventsWhileHolding>(crate, t => t.onTriggerUp.AddPersistentListener(released, "Hit"));
+        TriggerScriptEvents lid = Add<TriggerScriptEvents>(crate, t => t.onTriggerDown.AddPersistentListener(released, "Hit"));
+        Show(crate);
+        Input.SetMousePosition(Screen(crate.transform.position));
+        Input.SetMouseButton(0, true);
+        Program.Frames(2);
+        UnityEngine.Object.Destroy(lid);
+        Program.Frames(1);
+        Input.SetMouseButton(0, false);
+        Program.Frames(1);
+        Assert.Equal(2, released.hits);
         Assert.Equal("", Errors);
     }
 
@@ -247,6 +262,22 @@ public class TriggerTests : GameTest
         Assert.NotEqual(-45f, Angle(dial), 1);
         Program.Frames(20);
         Assert.Equal(-45f, Angle(dial), 2);
+
+        // A pad turns a dial under the crosshair by the stick's angle, from where a new press finds it.
+        GameObject knob = Show(Prop("Knob", 0f, 0f, 0.6f));
+        Add<TriggerRotate>(knob);
+        Program.Run("joystick Back");
+        Rewired.Joystick pad = Rewired.ReInput.controllers.Joysticks[0];
+        string angles = "";
+        foreach (var (a, x, y, frames) in new[] { (true, 1f, 0f, 25), (true, 1f, 1f, 25), (true, 1f, 0f, 25), (false, 1f, 0f, 1), (true, 1f, 0f, 25) })
+        {
+            pad.SetButton("A", a);
+            pad.SetAxis("LeftStickX", x);
+            pad.SetAxis("LeftStickY", y);
+            Program.Frames(frames);
+            angles += Mathf.RoundToInt(Angle(knob)) + " ";
+        }
+        Assert.Equal("0 45 0 0 0 ", angles);
         Assert.Equal("", Errors);
     }
 
@@ -339,6 +370,12 @@ public class TriggerTests : GameTest
         Assert.Equal("BB CC AC BC ", seen);
         Assert.Equal(1f, stop.currentValue);
         Assert.Equal(2, n[5]);
+        // A reset shows the first sprite on the renderer the swap was given.
+        GameObject art = Child(last, "Art");
+        art.AddComponent<SpriteRenderer>().sprite = sprites[2];
+        stop.spriteRenderer = art.GetComponent<SpriteRenderer>();
+        stop.ResetToFirstFrame();
+        Assert.Equal("A", art.GetComponent<SpriteRenderer>().sprite.name);
 
         // Children: one at a time round the ring, or tapped through in order as a sequence.
         GameObject ring = Prop("Ring", -6f, 3.5f), steps = Prop("Steps", -4.5f, 3.5f);
@@ -426,6 +463,13 @@ public class TriggerTests : GameTest
         Tap(fan);
         Program.Frames(35);
         Assert.Equal(0f, curve.last);
+        // Sent as changes, a play adds up to the curve's whole change.
+        float total = 0f;
+        lid.sendValueChange = true;
+        lid.sendValue.AddListener(v => total += v);
+        Tap(fan);
+        Program.Frames(35);
+        Assert.Equal(1f, total, 4);
 
         // A flipbook starts and stops; wiggles move the thing and put it back.
         SpriteSwapAnimator flipbook = Child(bush, "Leaves").AddComponent<SpriteSwapAnimator>();
@@ -482,7 +526,7 @@ public class TriggerTests : GameTest
                 Tap(gate);
                 passed += gated.hits > before ? "y" : "n";
             }
-        Assert.Equal("yyny nnyy", passed.Insert(4, " "));
+        Assert.Equal("yyny nnyn", passed.Insert(4, " "));
         Assert.Equal("", Errors);
     }
 
@@ -557,6 +601,10 @@ public class TriggerTests : GameTest
         Program.Frames(40);
         Assert.Equal(1, n[7]);
         Assert.False(match.enabled);
+        // An inverted slide sends the value it is set to.
+        slide.invertedValue = true;
+        slide.SetSliderValue(0.25f);
+        Assert.Equal(new[] { 0.25f, 1.5f }, new[] { slid.last, rail.transform.position.x });
         Assert.Equal("", Errors);
     }
 
