@@ -15,11 +15,11 @@ public class TriggerCharacterAnimation : TriggerBehaviour
 
 	public Character[] characters;
 
-	private TriggerCharacterAnimation.CharacterAnimationState[] originalCharacterState;
+	private CharacterAnimationState[] originalCharacterState;
 
 	public bool animationsAreASequence;
 
-	public TriggerCharacterAnimation.ReplacementAnimation[] animations;
+	public ReplacementAnimation[] animations;
 
 	[FormerlySerializedAs("onTriggerForward")]
 	public UnityEvent onAnimationSwap;
@@ -28,34 +28,34 @@ public class TriggerCharacterAnimation : TriggerBehaviour
 	{
 		// The trigger switches itself off if the list is empty or any entry still has the default
 		// "None" name.
-		bool flag = this.animations == null || this.animations.Length == 0;
-		if (!flag)
+		bool notFilledIn = animations == null || animations.Length == 0;
+		if (!notFilledIn)
 		{
-			foreach (TriggerCharacterAnimation.ReplacementAnimation replacementAnimation in this.animations)
+			foreach (ReplacementAnimation replacementAnimation in animations)
 			{
 				if (replacementAnimation.animationName.Equals("None"))
 				{
-					flag = true;
+					notFilledIn = true;
 				}
 			}
 		}
-		if (flag)
+		if (notFilledIn)
 		{
-			UnityEngine.Debug.LogWarning("This character animation trigger hasn't been filled in properly.", base.gameObject);
-			base.enabled = false;
+			Debug.LogWarning("This character animation trigger hasn't been filled in properly.", gameObject);
+			enabled = false;
 		}
 		else
 		{
 			// Snapshot of each character's animator state, animation and arm sprites.
 			// SetOriginalAnimation restores from it, so it must be taken before any swap.
-			this.originalCharacterState = new TriggerCharacterAnimation.CharacterAnimationState[this.characters.Length];
-			for (int j = 0; j < this.characters.Length; j++)
+			originalCharacterState = new CharacterAnimationState[characters.Length];
+			for (int j = 0; j < characters.Length; j++)
 			{
-				this.originalCharacterState[j] = new TriggerCharacterAnimation.CharacterAnimationState();
-				this.originalCharacterState[j].animatorEnabled = this.characters[j].GetComponent<Animator>().enabled;
-				this.originalCharacterState[j].animation = this.characters[j].currentAnimation;
-				this.originalCharacterState[j].leftArm = this.characters[j].armL.sprite;
-				this.originalCharacterState[j].rightArm = this.characters[j].armR.sprite;
+				originalCharacterState[j] = new CharacterAnimationState();
+				originalCharacterState[j].animatorEnabled = characters[j].GetComponent<Animator>().enabled;
+				originalCharacterState[j].animation = characters[j].currentAnimation;
+				originalCharacterState[j].leftArm = characters[j].armL.sprite;
+				originalCharacterState[j].rightArm = characters[j].armR.sprite;
 			}
 		}
 	}
@@ -64,11 +64,11 @@ public class TriggerCharacterAnimation : TriggerBehaviour
 	{
 		// Without loop, the non-sequence mode fires once (-1 to 0). Sequence mode stops after the
 		// last animation. Either way the tap returns false.
-		if (!this.loop && ((!this.animationsAreASequence && this.currentState > -1) || (this.animationsAreASequence && this.currentState >= this.animations.Length - 1)))
+		if (!loop && ((!animationsAreASequence && currentState > -1) || (animationsAreASequence && currentState >= animations.Length - 1)))
 		{
 			return false;
 		}
-		this.SetNextAnimation();
+		SetNextAnimation();
 		return true;
 	}
 
@@ -77,105 +77,105 @@ public class TriggerCharacterAnimation : TriggerBehaviour
 		// Sequence mode cycles -1, 0 … n-1, -1. With 3 animations currentValue goes 1/3, 2/3, 1,
 		// then 0 back at the original. Non-sequence mode toggles between 0 and -1 and always
 		// reports 1.
-		this.currentState++;
-		if (this.animationsAreASequence)
+		currentState++;
+		if (animationsAreASequence)
 		{
-			if (this.currentState >= this.animations.Length)
+			if (currentState >= animations.Length)
 			{
-				this.currentState = -1;
+				currentState = -1;
 			}
-			this.currentValue = (float)(this.currentState + 1) / (float)this.animations.Length;
+			currentValue = (float)(currentState + 1) / animations.Length;
 		}
 		else
 		{
-			if (this.currentState > 0)
+			if (currentState > 0)
 			{
-				this.currentState = -1;
+				currentState = -1;
 			}
-			this.currentValue = 1f;
+			currentValue = 1f;
 		}
-		if (this.currentState == -1)
+		if (currentState == -1)
 		{
-			this.SetOriginalAnimation();
+			SetOriginalAnimation();
 		}
 		else
 		{
-			this.SetAnimation(this.currentState);
+			SetAnimation(currentState);
 		}
-		this.onAnimationSwap.Invoke();
+		onAnimationSwap.Invoke();
 	}
 
 	private void SetAnimation(int animationId)
 	{
-		for (int i = 0; i < this.characters.Length; i++)
+		for (int i = 0; i < characters.Length; i++)
 		{
-			if (!this.animationsAreASequence)
+			if (!animationsAreASequence)
 			{
 				// Outside a sequence each character gets its own random pick, so characters can
 				// end up on different animations.
-				animationId = UnityEngine.Random.Range(0, this.animations.Length);
+				animationId = UnityEngine.Random.Range(0, animations.Length);
 			}
 			// Characters already playing the target animation are left untouched.
-			if (!(this.characters[i].currentAnimation.stateName == this.animations[animationId].animationName))
+			if (characters[i].currentAnimation.stateName != animations[animationId].animationName)
 			{
 				// Arm sprites change only when the arm curve differs. armsSwapped tells the
 				// restore to put the original sprites back.
-				if (this.characters[i].currentAnimation.armCurve != this.animations[animationId].armCurve)
+				if (characters[i].currentAnimation.armCurve != animations[animationId].armCurve)
 				{
-					this.originalCharacterState[i].armsSwapped = true;
-					Sprite sprite = this.animations[animationId].replacementArms[UnityEngine.Random.Range(0, this.animations[animationId].replacementArms.Length)];
-					this.characters[i].armL.sprite = sprite;
-					this.characters[i].armR.sprite = sprite;
+					originalCharacterState[i].armsSwapped = true;
+					Sprite sprite = animations[animationId].replacementArms[UnityEngine.Random.Range(0, animations[animationId].replacementArms.Length)];
+					characters[i].armL.sprite = sprite;
+					characters[i].armR.sprite = sprite;
 					// When no CharacterRandomizer exists, there is a 0.3 chance that one arm,
 					// picked at even odds, gets a separately drawn sprite.
-					float num = 0.3f;
+					float differentArmsChance = 0.3f;
 					if (CharacterRandomizer.instance != null)
 					{
-						num = CharacterRandomizer.instance.differentArmsChance;
+						differentArmsChance = CharacterRandomizer.instance.differentArmsChance;
 					}
-					if (UnityEngine.Random.value < num)
+					if (UnityEngine.Random.value < differentArmsChance)
 					{
 						if (UnityEngine.Random.value < 0.5f)
 						{
-							this.characters[i].armL.sprite = this.animations[animationId].replacementArms[UnityEngine.Random.Range(0, this.animations[animationId].replacementArms.Length)];
+							characters[i].armL.sprite = animations[animationId].replacementArms[UnityEngine.Random.Range(0, animations[animationId].replacementArms.Length)];
 						}
 						else
 						{
-							this.characters[i].armR.sprite = this.animations[animationId].replacementArms[UnityEngine.Random.Range(0, this.animations[animationId].replacementArms.Length)];
+							characters[i].armR.sprite = animations[animationId].replacementArms[UnityEngine.Random.Range(0, animations[animationId].replacementArms.Length)];
 						}
 					}
-					this.characters[i].currentAnimation.armCurve = this.animations[animationId].armCurve;
+					characters[i].currentAnimation.armCurve = animations[animationId].armCurve;
 				}
 				// Swapped characters always animate. Restoring sets CullCompletely again.
-				this.characters[i].animator.cullingMode = AnimatorCullingMode.AlwaysAnimate;
-				this.characters[i].PlayAnimation(this.animations[animationId].animationName);
+				characters[i].animator.cullingMode = AnimatorCullingMode.AlwaysAnimate;
+				characters[i].PlayAnimation(animations[animationId].animationName);
 			}
 		}
 	}
 
 	public void SetOriginalAnimation()
 	{
-		this.currentState = -1;
-		for (int i = 0; i < this.characters.Length; i++)
+		currentState = -1;
+		for (int i = 0; i < characters.Length; i++)
 		{
-			if (!(this.characters[i].currentAnimation.stateName == this.originalCharacterState[i].animation.stateName))
+			if (characters[i].currentAnimation.stateName != originalCharacterState[i].animation.stateName)
 			{
-				if (this.originalCharacterState[i].armsSwapped)
+				if (originalCharacterState[i].armsSwapped)
 				{
-					this.characters[i].currentAnimation.armCurve = this.originalCharacterState[i].animation.armCurve;
-					this.characters[i].armL.sprite = this.originalCharacterState[i].leftArm;
-					this.characters[i].armR.sprite = this.originalCharacterState[i].rightArm;
+					characters[i].currentAnimation.armCurve = originalCharacterState[i].animation.armCurve;
+					characters[i].armL.sprite = originalCharacterState[i].leftArm;
+					characters[i].armR.sprite = originalCharacterState[i].rightArm;
 				}
-				this.characters[i].animator.cullingMode = AnimatorCullingMode.CullCompletely;
+				characters[i].animator.cullingMode = AnimatorCullingMode.CullCompletely;
 				// A character whose animator was disabled at start is disabled again instead of
 				// replaying its animation.
-				if (this.originalCharacterState[i].animatorEnabled)
+				if (originalCharacterState[i].animatorEnabled)
 				{
-					this.characters[i].PlayAnimation(this.originalCharacterState[i].animation, -1f);
+					characters[i].PlayAnimation(originalCharacterState[i].animation, -1f);
 				}
 				else
 				{
-					this.characters[i].DisableAnimator(this.originalCharacterState[i].animation.stateName);
+					characters[i].DisableAnimator(originalCharacterState[i].animation.stateName);
 				}
 			}
 		}
@@ -213,12 +213,12 @@ public class TriggerCharacterAnimation : TriggerBehaviour
 		{
 			get
 			{
-				if (!this.animationFound)
+				if (!animationFound)
 				{
-					this._armCurve = Character.GetArmCurveForAnimationName(this.animationName);
-					this.animationFound = true;
+					_armCurve = Character.GetArmCurveForAnimationName(animationName);
+					animationFound = true;
 				}
-				return this._armCurve;
+				return _armCurve;
 			}
 		}
 	}

@@ -16,16 +16,16 @@ public class TriggerChildrenAsSequence : TriggerBehaviour
 	/// </summary>
 	private void Start()
 	{
-		for (int i = 0; i < base.transform.childCount; i++)
+		for (int i = 0; i < transform.childCount; i++)
 		{
-			Collider2D[] componentsInChildren = base.transform.GetChild(i).GetComponentsInChildren<Collider2D>();
-			for (int j = 0; j < componentsInChildren.Length; j++)
+			Collider2D[] childColliders = transform.GetChild(i).GetComponentsInChildren<Collider2D>();
+			for (int j = 0; j < childColliders.Length; j++)
 			{
-				componentsInChildren[j].enabled = false;
+				childColliders[j].enabled = false;
 			}
-			this.sequence.Add(base.transform.GetChild(i).gameObject);
+			sequence.Add(transform.GetChild(i).gameObject);
 		}
-		this.startCount = this.sequence.Count;
+		startCount = sequence.Count;
 	}
 
 	public override bool TriggerQuickTap()
@@ -33,27 +33,27 @@ public class TriggerChildrenAsSequence : TriggerBehaviour
 		// Taps the first remaining child. It is removed only if one of its triggers reported
 		// success. With 4 children and 1 left, currentValue is 0.75. Once the list is empty, taps
 		// return false.
-		if (this.sequence.Count > 0)
+		if (sequence.Count > 0)
 		{
-			TriggerBehaviour[] componentsInChildren = this.sequence[0].GetComponentsInChildren<TriggerBehaviour>();
-			bool flag = false;
-			for (int i = 0; i < componentsInChildren.Length; i++)
+			TriggerBehaviour[] childTriggers = sequence[0].GetComponentsInChildren<TriggerBehaviour>();
+			bool triggered = false;
+			for (int i = 0; i < childTriggers.Length; i++)
 			{
-				if (componentsInChildren[i].TriggerQuickTap())
+				if (childTriggers[i].TriggerQuickTap())
 				{
-					flag = true;
+					triggered = true;
 				}
 			}
-			if (flag)
+			if (triggered)
 			{
-				this.sequence.RemoveAt(0);
-				this.currentValue = 1f - (float)this.sequence.Count / (float)this.startCount;
+				sequence.RemoveAt(0);
+				currentValue = 1f - (float)sequence.Count / startCount;
 			}
-			if (this.sequence.Count == 0)
+			if (sequence.Count == 0)
 			{
-				this.onSequenceEnd.Invoke();
+				onSequenceEnd.Invoke();
 			}
-			return flag;
+			return triggered;
 		}
 		return false;
 	}

@@ -85,7 +85,7 @@ public class TriggerCredits : TriggerBehaviour
 
 	public string GetName()
 	{
-		return base.name;
+		return name;
 	}
 
 	public string GetRole()

@@ -20,17 +20,17 @@ public class TriggerDelayedScriptEvent : TriggerBehaviour
 
 	public override bool TriggerDown()
 	{
-		return this.triggerOnDown && this.DoTrigger();
+		return triggerOnDown && DoTrigger();
 	}
 
 	public override bool TriggerUp()
 	{
-		return this.triggerOnUp && this.DoTrigger();
+		return triggerOnUp && DoTrigger();
 	}
 
 	public override bool TriggerQuickTap()
 	{
-		return this.triggerOnQuickTap && this.DoTrigger();
+		return triggerOnQuickTap && DoTrigger();
 	}
 
 	/// <summary>
@@ -39,16 +39,16 @@ public class TriggerDelayedScriptEvent : TriggerBehaviour
 	/// </summary>
 	private bool DoTrigger()
 	{
-		if (this.lastTrigger != 0f && this.triggerOnce)
+		if (lastTrigger != 0f && triggerOnce)
 		{
 			return false;
 		}
-		if (this.lastTrigger != 0f && Time.time < this.lastTrigger + this.delay)
+		if (lastTrigger != 0f && Time.time < lastTrigger + delay)
 		{
 			return false;
 		}
-		this.lastTrigger = Time.time;
-		base.StartCoroutine(this.DelayedEvent());
+		lastTrigger = Time.time;
+		StartCoroutine(DelayedEvent());
 		return true;
 	}
 
@@ -56,8 +56,7 @@ public class TriggerDelayedScriptEvent : TriggerBehaviour
 	{
 		// The wait is shortened by the current frame time. With delay 1 at 60 fps it is about
 		// 0.983 s.
-		yield return new WaitForSeconds(this.delay - Time.deltaTime);
-		this.scriptEvent.Invoke();
-		yield break;
+		yield return new WaitForSeconds(delay - Time.deltaTime);
+		scriptEvent.Invoke();
 	}
 }

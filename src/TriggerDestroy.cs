@@ -33,6 +33,6 @@ public class TriggerDestroy : TriggerBehaviour
 
 	private void DestroyTheThing()
 	{
-		UnityEngine.Object.Destroy(objectToDestroy);
+		Destroy(objectToDestroy);
 	}
 }

@@ -7,7 +7,7 @@ public class TriggerRoot : MonoBehaviour
 
 	public void RegisterTrigger(TriggerBehaviour trigger)
 	{
-		this.triggers.Add(trigger);
+		triggers.Add(trigger);
 	}
 
 	/// <summary>
@@ -16,7 +16,7 @@ public class TriggerRoot : MonoBehaviour
 	/// </summary>
 	public void Triggered(TriggerBehaviour trigger)
 	{
-		foreach (TriggerBehaviour triggerBehaviour in this.triggers)
+		foreach (TriggerBehaviour triggerBehaviour in triggers)
 		{
 			if (triggerBehaviour != trigger)
 			{

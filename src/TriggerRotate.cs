@@ -49,28 +49,28 @@ public class TriggerRotate : TriggerBehaviour
 	private void Start()
 	{
 		// The range is centred on spriteAngle + 360 - maxAnglesBase and spans ±maxAngles/2.
-		this.currentAngle = MathFloat.ClampAngle(this.currentAngle, 0.5f * -this.maxAngles, 0.5f * this.maxAngles, MathFloat.WrapAngle(this.spriteAngle + (360f - this.maxAnglesBase)));
+		currentAngle = MathFloat.ClampAngle(currentAngle, 0.5f * -maxAngles, 0.5f * maxAngles, MathFloat.WrapAngle(spriteAngle + (360f - maxAnglesBase)));
 		// Into the unwrapped window Update clamps in, so the first drag frame does not jump to a limit.
-		this.currentAngle += 360f * Mathf.Round((this.spriteAngle + 360f - this.maxAnglesBase - this.currentAngle) / 360f);
-		base.transform.rotation = Quaternion.AngleAxis(this.currentAngle, Vector3.forward);
-		this.SetCurrentValueBasedOnRotation();
-		if (this.sendValueOnEnable)
+		currentAngle += 360f * Mathf.Round((spriteAngle + 360f - maxAnglesBase - currentAngle) / 360f);
+		transform.rotation = Quaternion.AngleAxis(currentAngle, Vector3.forward);
+		SetCurrentValueBasedOnRotation();
+		if (sendValueOnEnable)
 		{
-			this.OnRotationChange.Invoke(this.currentValue);
+			OnRotationChange.Invoke(currentValue);
 		}
-		this.input = ReInput.players.GetPlayer(0);
+		input = ReInput.players.GetPlayer(0);
 	}
 
 	public override bool TriggerUp()
 	{
-		if (this.isDragging)
+		if (isDragging)
 		{
-			this.isDragging = false;
+			isDragging = false;
 			// The Rotator is paused while dragging so the two don't both set the rotation.
-			Rotator component = base.GetComponent<Rotator>();
-			if (component)
+			Rotator rotator = GetComponent<Rotator>();
+			if (rotator)
 			{
-				component.enabled = true;
+				rotator.enabled = true;
 			}
 			if (ApplicationManager.currentInputType == InputType.Controller)
 			{
@@ -83,41 +83,41 @@ public class TriggerRotate : TriggerBehaviour
 
 	public override bool TriggerDown()
 	{
-		this.isDragging = true;
+		isDragging = true;
 		if (ApplicationManager.currentInputType == InputType.Controller)
 		{
-			this.touchDelta = new Vector2(this.input.GetAxis("Move Horizontal"), this.input.GetAxis("Move Vertical"));
+			touchDelta = new Vector2(input.GetAxis("Move Horizontal"), input.GetAxis("Move Vertical"));
 			// Placeholder angle. Update overwrites it with the stick angle when the stick leaves
 			// the dead zone.
-			this.previousTouchAngle = -12345f;
-			this.insideJoystickDeadzone = true;
+			previousTouchAngle = -12345f;
+			insideJoystickDeadzone = true;
 		}
 		else
 		{
-			this.touchStart = Inp.ut.firstPosition;
-			this.touchDelta = Vector2.zero;
+			touchStart = Inp.ut.firstPosition;
+			touchDelta = Vector2.zero;
 			// Angle from the dial centre to the touch point in world space, used as the baseline
 			// for the drag.
-			this.previousTouchAngle = MathVector.ToAngle(Inp.ut.To2DWorld(this.touchStart, 0f) - base.transform.position);
+			previousTouchAngle = MathVector.ToAngle(Inp.ut.To2DWorld(touchStart, 0f) - transform.position);
 		}
 		if (ApplicationManager.currentInputType == InputType.Controller)
 		{
 			CustomCursor.SetCursorVisible(false);
 		}
 		CameraControls.instance.WaitForInteraction();
-		Rotator component = base.GetComponent<Rotator>();
-		if (component)
+		Rotator rotator = GetComponent<Rotator>();
+		if (rotator)
 		{
-			component.enabled = false;
+			rotator.enabled = false;
 		}
 		return false;
 	}
 
 	public override bool TriggerQuickTap()
 	{
-		if (!this.isWiggling)
+		if (!isWiggling)
 		{
-			base.StartCoroutine("AddDecayingWiggle");
+			StartCoroutine("AddDecayingWiggle");
 			return true;
 		}
 		return false;
@@ -125,62 +125,63 @@ public class TriggerRotate : TriggerBehaviour
 
 	private void Update()
 	{
-		if (this.isDragging)
+		if (isDragging)
 		{
-			float num = 0f;
+			float touchAngle = 0f;
 			if (ApplicationManager.currentInputType == InputType.Controller)
 			{
-				this.touchDelta = new Vector2(this.input.GetAxis("Move Horizontal"), this.input.GetAxis("Move Vertical"));
+				touchDelta = new Vector2(input.GetAxis("Move Horizontal"), input.GetAxis("Move Vertical"));
 				// Stick dead zone of 0.3. Inside it both angles are 0, so the dial doesn't move.
 				// On leaving it, the previous angle is set to the current one so the first frame
 				// adds no jump.
-				if (this.touchDelta.magnitude > 0.3f)
+				if (touchDelta.magnitude > 0.3f)
 				{
-					num = MathVector.ToAngle((Vector2)base.transform.position + this.touchDelta - (Vector2)base.transform.position);
-					if (this.insideJoystickDeadzone)
+					touchAngle = MathVector.ToAngle((Vector2)transform.position + touchDelta - (Vector2)transform.position);
+					if (insideJoystickDeadzone)
 					{
-						this.insideJoystickDeadzone = false;
-						this.previousTouchAngle = num;
+						insideJoystickDeadzone = false;
+						previousTouchAngle = touchAngle;
 					}
 				}
 				else
 				{
-					this.insideJoystickDeadzone = true;
-					num = (this.previousTouchAngle = 0f);
+					insideJoystickDeadzone = true;
+					previousTouchAngle = 0f;
+					touchAngle = 0f;
 				}
 			}
 			else
 			{
 				// Deltas accumulate, so the tracked point is always the start plus the total
 				// movement.
-				this.touchDelta += Inp.ut.firstDeltaPosition;
-				num = MathVector.ToAngle(Inp.ut.To2DWorld(this.touchStart + this.touchDelta, 0f) - base.transform.position);
+				touchDelta += Inp.ut.firstDeltaPosition;
+				touchAngle = MathVector.ToAngle(Inp.ut.To2DWorld(touchStart + touchDelta, 0f) - transform.position);
 			}
 			// Shortest signed step, so crossing 0/360 doesn't spin the dial: 350 to 10 gives +20.
-			float num2 = Mathf.DeltaAngle(this.previousTouchAngle, num);
-			this.previousTouchAngle = num;
-			this.currentAngle += num2;
+			float angleStep = Mathf.DeltaAngle(previousTouchAngle, touchAngle);
+			previousTouchAngle = touchAngle;
+			currentAngle += angleStep;
 			// Limits in unwrapped degrees. With spriteAngle 0, maxAnglesBase 0 and maxAngles 90,
 			// the centre is 360 and the limits are 315 and 405.
-			float num3 = this.spriteAngle + (360f - this.maxAnglesBase) + 0.5f * this.maxAngles;
-			float num4 = this.spriteAngle + (360f - this.maxAnglesBase) + -0.5f * this.maxAngles;
-			if (this.currentAngle > num3)
+			float upperLimit = spriteAngle + (360f - maxAnglesBase) + 0.5f * maxAngles;
+			float lowerLimit = spriteAngle + (360f - maxAnglesBase) + -0.5f * maxAngles;
+			if (currentAngle > upperLimit)
 			{
-				this.currentAngle = num3;
+				currentAngle = upperLimit;
 			}
-			if (this.currentAngle < num4)
+			if (currentAngle < lowerLimit)
 			{
-				this.currentAngle = num4;
+				currentAngle = lowerLimit;
 			}
-			this.currentAngle = MathFloat.ClampAngle(this.currentAngle, 0.5f * -this.maxAngles, 0.5f * this.maxAngles, MathFloat.WrapAngle(this.spriteAngle + (360f - this.maxAnglesBase)));
-			base.transform.rotation = Quaternion.AngleAxis(this.currentAngle, Vector3.forward);
-			this.SetCurrentValueBasedOnRotation();
+			currentAngle = MathFloat.ClampAngle(currentAngle, 0.5f * -maxAngles, 0.5f * maxAngles, MathFloat.WrapAngle(spriteAngle + (360f - maxAnglesBase)));
+			transform.rotation = Quaternion.AngleAxis(currentAngle, Vector3.forward);
+			SetCurrentValueBasedOnRotation();
 		}
-		if (this.isDragging || this.sendValueWhileReleased)
+		if (isDragging || sendValueWhileReleased)
 		{
 			// sendValueChange sends the change against lastCurrentValue instead of the value.
 			// sendValueWhileReleased sends every frame, even without a drag.
-			this.OnRotationChange.Invoke((!this.sendValueChange) ? this.currentValue : (this.currentValue - this.lastCurrentValue));
+			OnRotationChange.Invoke(sendValueChange ? currentValue - lastCurrentValue : currentValue);
 		}
 	}
 
@@ -188,22 +189,22 @@ public class TriggerRotate : TriggerBehaviour
 	{
 		// Full circle: maxAnglesBase 0 with currentAngle 360 gives (720-180)/360*2-1-2 = 0. The
 		// result is clamped to -1..1 and ignores centerIsZero.
-		if (this.maxAngles == 360f)
+		if (maxAngles == 360f)
 		{
-			float num = this.maxAnglesBase + 360f;
-			float num2 = this.currentAngle + 360f;
-			float num3 = num - this.maxAngles * 0.5f;
-			this.currentValue = (num2 - num3) / this.maxAngles * 2f - 1f;
-			this.currentValue = Mathf.Clamp(this.currentValue - 2f, -1f, 1f);
+			float unwrappedBase = maxAnglesBase + 360f;
+			float unwrappedAngle = currentAngle + 360f;
+			float rangeStart = unwrappedBase - maxAngles * 0.5f;
+			currentValue = (unwrappedAngle - rangeStart) / maxAngles * 2f - 1f;
+			currentValue = Mathf.Clamp(currentValue - 2f, -1f, 1f);
 		}
 		else
 		{
 			// Offset from the centre over half the range: with maxAngles 90, 45° past centre gives
 			// 1. Without centerIsZero it is remapped to 0..1, with 0.5 at centre.
-			this.currentValue = Mathf.DeltaAngle(MathFloat.WrapAngle(this.spriteAngle + (360f - this.maxAnglesBase)), this.currentAngle) / this.maxAngles * 2f;
-			if (!this.centerIsZero)
+			currentValue = Mathf.DeltaAngle(MathFloat.WrapAngle(spriteAngle + (360f - maxAnglesBase)), currentAngle) / maxAngles * 2f;
+			if (!centerIsZero)
 			{
-				this.currentValue = (this.currentValue + 1f) * 0.5f;
+				currentValue = (currentValue + 1f) * 0.5f;
 			}
 		}
 	}
@@ -214,39 +215,39 @@ public class TriggerRotate : TriggerBehaviour
 	/// </summary>
 	private IEnumerator AddDecayingWiggle()
 	{
-		this.isWiggling = true;
-		Quaternion orgRot = base.gameObject.transform.rotation;
-		Rotator rotator = base.gameObject.AddComponent<Rotator>();
-		rotator.baseAngle = (rotator.spriteAngle = this.currentAngle % 360f);
+		isWiggling = true;
+		Quaternion orgRot = gameObject.transform.rotation;
+		Rotator rotator = gameObject.AddComponent<Rotator>();
+		rotator.spriteAngle = currentAngle % 360f;
+		rotator.baseAngle = rotator.spriteAngle;
 		rotator.sineAngle = 10f;
 		rotator.loopTime = 0.15f;
 		rotator.clockwise = false;
 		float wiggleLength = 0.25f;
-		while (wiggleLength > 0f && !this.isDragging)
+		while (wiggleLength > 0f && !isDragging)
 		{
 			wiggleLength -= Time.deltaTime;
 			yield return new WaitForSeconds(Time.deltaTime);
 		}
-		base.gameObject.transform.rotation = orgRot;
-		UnityEngine.Object.Destroy(rotator);
-		this.isWiggling = false;
-		yield break;
+		gameObject.transform.rotation = orgRot;
+		Destroy(rotator);
+		isWiggling = false;
 	}
 
 	private void OnDrawGizmosSelected()
 	{
 		Gizmos.color = Color.blue;
-		Gizmos.DrawLine(base.transform.position, base.transform.TransformPoint(MathVector.ToVector3(this.spriteAngle) * 0.5f));
+		Gizmos.DrawLine(transform.position, transform.TransformPoint(MathVector.ToVector3(spriteAngle) * 0.5f));
 		Gizmos.color = Color.red;
-		Gizmos.DrawLine(base.transform.position, base.transform.position + MathVector.ToVector3(this.maxAnglesBase) * 0.25f);
-		if (this.maxAngles < 360f)
+		Gizmos.DrawLine(transform.position, transform.position + MathVector.ToVector3(maxAnglesBase) * 0.25f);
+		if (maxAngles < 360f)
 		{
-			Gizmos.DrawLine(base.transform.position, base.transform.position + MathVector.ToVector3(this.maxAnglesBase + 0.5f * this.maxAngles) * 0.5f);
-			Gizmos.DrawLine(base.transform.position, base.transform.position + MathVector.ToVector3(this.maxAnglesBase - 0.5f * this.maxAngles) * 0.5f);
+			Gizmos.DrawLine(transform.position, transform.position + MathVector.ToVector3(maxAnglesBase + 0.5f * maxAngles) * 0.5f);
+			Gizmos.DrawLine(transform.position, transform.position + MathVector.ToVector3(maxAnglesBase - 0.5f * maxAngles) * 0.5f);
 		}
 		else
 		{
-			Gizmos.DrawWireSphere(base.transform.position, 0.25f);
+			Gizmos.DrawWireSphere(transform.position, 0.25f);
 		}
 	}
 }

@@ -12,26 +12,26 @@ public class TriggerScriptEventsCooldown : TriggerBehaviour
 	private void OnEnable()
 	{
 		// Backdated by one cooldown, so the first tap after enabling passes at once.
-		this.lastTriggerTime = Time.time - this.cooldown;
-		this.currentValue = 0f;
+		lastTriggerTime = Time.time - cooldown;
+		currentValue = 0f;
 	}
 
 	public override bool TriggerQuickTap()
 	{
-		if (Time.time < this.lastTriggerTime + this.cooldown)
+		if (Time.time < lastTriggerTime + cooldown)
 		{
 			return false;
 		}
-		this.lastTriggerTime = Time.time;
-		this.currentValue = 1f;
-		this.onTriggerQuickTap.Invoke();
+		lastTriggerTime = Time.time;
+		currentValue = 1f;
+		onTriggerQuickTap.Invoke();
 		return true;
 	}
 
 	public virtual void ResetTriggered()
 	{
 		// Puts the last trigger far in the past, so the next tap passes.
-		this.lastTriggerTime = -100f;
-		this.currentValue = 0f;
+		lastTriggerTime = -100f;
+		currentValue = 0f;
 	}
 }

@@ -16,33 +16,33 @@ public class TriggerSequence : TriggerBehaviour
 	{
 		// Starts negative, so with tapsBeforeStart 2 the first two taps return false and the third
 		// runs event 0.
-		if (!this.loop && this.tapsBeforeStart > 0)
+		if (!loop && tapsBeforeStart > 0)
 		{
-			this.currentEvent = -1 - this.tapsBeforeStart;
+			currentEvent = -1 - tapsBeforeStart;
 		}
 	}
 
 	public override bool TriggerQuickTap()
 	{
-		this.currentEvent++;
-		if (this.currentEvent < 0)
+		currentEvent++;
+		if (currentEvent < 0)
 		{
 			return false;
 		}
 		// Without loop, taps past the end return false. currentValue is (index+1)/length.
-		if (this.currentEvent >= this.eventSequence.Length)
+		if (currentEvent >= eventSequence.Length)
 		{
-			if (this.loop)
+			if (loop)
 			{
-				this.currentEvent = 0;
+				currentEvent = 0;
 			}
 			else
 			{
 				return false;
 			}
 		}
-		this.currentValue = (float)(this.currentEvent + 1) / (float)this.eventSequence.Length;
-		this.eventSequence[this.currentEvent].Invoke();
+		currentValue = (float)(currentEvent + 1) / eventSequence.Length;
+		eventSequence[currentEvent].Invoke();
 		return true;
 	}
 }

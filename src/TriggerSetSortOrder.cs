@@ -21,31 +21,31 @@ public class TriggerSetSortOrder : TriggerBehaviour
 	/// </summary>
 	public override bool TriggerQuickTap()
 	{
-		if (this.wasSorted)
+		if (wasSorted)
 		{
 			return false;
 		}
-		if (this.spriteRenderer == null)
+		if (spriteRenderer == null)
 		{
-			this.spriteRenderer = base.GetComponent<SpriteRenderer>();
+			spriteRenderer = GetComponent<SpriteRenderer>();
 		}
-		if (this.relative)
+		if (relative)
 		{
-			foreach (SpriteRenderer spriteRenderer in this.renderersToSort)
+			foreach (SpriteRenderer rendererToSort in renderersToSort)
 			{
 				// Each renderer goes one order in front of (push) or behind this object's own
 				// SpriteRenderer: own order 5 gives 6 or 4.
-				spriteRenderer.sortingOrder = this.spriteRenderer.sortingOrder + ((!this.push) ? -1 : 1);
+				rendererToSort.sortingOrder = spriteRenderer.sortingOrder + (push ? 1 : -1);
 			}
 		}
 		else
 		{
-			foreach (SpriteRenderer spriteRenderer2 in this.renderersToSort)
+			foreach (SpriteRenderer rendererToSort in renderersToSort)
 			{
-				spriteRenderer2.sortingOrder = this.sortOrder;
+				rendererToSort.sortingOrder = sortOrder;
 			}
 		}
-		this.wasSorted = true;
+		wasSorted = true;
 		return true;
 	}
 }
