@@ -59,13 +59,13 @@ public class CustomCursor : MonoBehaviour
 		bool any = false;
 		bool down = false;
 		bool up = false;
-		bool deltaRun = false;
+		bool held = false;
 		if (ApplicationManager.currentInputType == InputType.Touch)
 		{
 			any = Inp.ut.any;
 			down = Inp.ut.firstDown;
 			up = Inp.ut.firstUp;
-			deltaRun = Inp.ut.firstIsPastQuickTap;
+			held = Inp.ut.firstIsPastQuickTap;
 		}
 		else
 		{
@@ -73,7 +73,7 @@ public class CustomCursor : MonoBehaviour
 			down = input.GetButtonDown("Tap");
 			up = input.GetButtonUp("Tap");
 			// Counts as held after 0.4 seconds pressed, matching firstIsPastQuickTap for touch.
-			deltaRun = input.GetButtonTimedPress("Tap", 0.4f);
+			held = input.GetButtonTimedPress("Tap", 0.4f);
 		}
 		if (down)
 		{
@@ -81,7 +81,7 @@ public class CustomCursor : MonoBehaviour
 		}
 		// Checked after down, so within one frame the held cursor wins over the pressed one, and
 		// release wins over both.
-		if(any && deltaRun)
+		if(any && held)
 		{
 			SetCursor(cursors[2]);
 		}

@@ -145,10 +145,10 @@ public class InGameControllerInterface : MonoBehaviour
         if(Application.platform != RuntimePlatform.tvOS && inGame && TargetInfo.instance.IsClosedAndCanBeOpened()) {
             // The secondary axis follows the targets panel orientation: horizontal when it is at
             // the bottom, vertical otherwise.
-            string lastRectString = TargetsPanel.instance.currentTargetsPanelPosition == TargetsPanel.PanelPosition.Bottom ? "UIHorizontalSecondary" : "UIVerticalSecondary";
+            string secondaryAxis = TargetsPanel.instance.currentTargetsPanelPosition == TargetsPanel.PanelPosition.Bottom ? "UIHorizontalSecondary" : "UIVerticalSecondary";
 
             // Raw axis with a 0.2 dead zone, so light stick drift does not open target info.
-            if (Mathf.Abs(input.GetAxisRaw(lastRectString)) > 0.2f) {
+            if (Mathf.Abs(input.GetAxisRaw(secondaryAxis)) > 0.2f) {
                 if (Findable.LevelHasTargets()) {
                     TargetInfo.instance.OpenForLastRect();
                 }

@@ -30,19 +30,19 @@ public class SaveGame
   {
     get
     {
-      if (SaveGame._instance == null)
+      if (_instance == null)
       {
         // _instance is assigned before LoadAllData so that calls back through instance during
         // loading (ClearAllData, SaveAllData) reach this object rather than building another.
-        SaveGame._instance = new SaveGame();
-        SaveGame._instance.LoadAllData();
+        _instance = new SaveGame();
+        _instance.LoadAllData();
       }
 
-      return SaveGame._instance;
+      return _instance;
     }
     set
     {
-      SaveGame._instance = value;
+      _instance = value;
     }
   }
 
@@ -990,19 +990,19 @@ public class SaveGame
     // not see the merge result for it.
     if (originalFdc == null)
     {
-      originalFdc = new SaveGame.FindableDataContainer();
+      originalFdc = new FindableDataContainer();
     }
     if (originalLsdc == null)
     {
-      originalLsdc = new SaveGame.LevelSessionDataContainer();
+      originalLsdc = new LevelSessionDataContainer();
     }
     if (newFdc == null)
     {
-      newFdc = new SaveGame.FindableDataContainer();
+      newFdc = new FindableDataContainer();
     }
     if (newLsdc == null)
     {
-      newLsdc = new SaveGame.LevelSessionDataContainer();
+      newLsdc = new LevelSessionDataContainer();
     }
 
     // findable data is simply set to 'found = true' when either of the two sets suggests is has been found.
@@ -1026,7 +1026,7 @@ public class SaveGame
     }
 
     // session data is a little trickier
-    foreach (SaveGame.LevelSessionData sessionDataFromDisk in newLsdc.levelSessions)
+    foreach (LevelSessionData sessionDataFromDisk in newLsdc.levelSessions)
     {
       // Matched by level name. Camera data and forceAllFound always keep the original's values.
       var ownSessionData = originalLsdc.GetData(sessionDataFromDisk.level);
@@ -1197,43 +1197,43 @@ public class SaveGame
   public static void ForceAllFoundForSet(string set)
   {
     // All -1 entries mark an unknown set name, which the check on the first element below detects.
-    int[] forestLevels = new int[] { -1, -1, -1, -1, -1, -1 };
+    int[] themeLevels = new int[] { -1, -1, -1, -1, -1, -1 };
 
     switch(set)
     {
       case "Forest":
         // Theme arrays hold indices into levelSequence.
-        forestLevels = LevelManager.themeForest;
+        themeLevels = LevelManager.themeForest;
         break;
       case "DryLands":
-        forestLevels = LevelManager.themeDryLands;
+        themeLevels = LevelManager.themeDryLands;
         break;
       case "City":
-        forestLevels = LevelManager.themeCity;
+        themeLevels = LevelManager.themeCity;
         break;
       case "Snow":
-        forestLevels = LevelManager.themeSnow;
+        themeLevels = LevelManager.themeSnow;
         break;
       case "Beach":
-        forestLevels = LevelManager.themeBeach;
+        themeLevels = LevelManager.themeBeach;
         break;
       case "Band":
-        forestLevels = LevelManager.themeBand;
+        themeLevels = LevelManager.themeBand;
         break;
       case "Factory":
-        forestLevels = LevelManager.themeFactory;
+        themeLevels = LevelManager.themeFactory;
         break;
       default:
         Debug.LogError("Couldn't find a set named " + set + " so couldn't unlock everything in it.");
         break;
     }
 
-    if (forestLevels[0] == -1)
+    if (themeLevels[0] == -1)
       return;
 
-    for (int n = 0; n < forestLevels.Length; ++n)
+    for (int n = 0; n < themeLevels.Length; ++n)
     {
-      ForceAllFoundInLevel(LevelManager.levelSequence[forestLevels[n]]);
+      ForceAllFoundInLevel(LevelManager.levelSequence[themeLevels[n]]);
     }
 
     instance.ReloadGame();

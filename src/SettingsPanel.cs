@@ -552,8 +552,8 @@ public class SettingsPanel : MonoBehaviour {
 		ToggleControllerInputLabel(ApplicationManager.allowControllerInput);
 	}
 	
-    void ToggleControllerInputLabel (bool automatic) {
-        if(automatic) {
+    void ToggleControllerInputLabel (bool allowed) {
+        if(allowed) {
             controllerInputLabel.SetTerm("Interface/ControllerInputEnabled");
         }else{
             controllerInputLabel.SetTerm("Interface/ControllerInputIgnored");

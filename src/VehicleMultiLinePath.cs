@@ -116,14 +116,14 @@ public class VehicleMultiLinePath : MonoBehaviour
 	/// </summary>
 	void DetermineOffsetToLine()
 	{
-		float sqrDist = Mathf.Infinity;
+		float closestDist = Mathf.Infinity;
 		for(int i = 0; i < multiLinePath.linePaths.Count; i++)
 		{
 			Vector3 offset = MathVector.ToVector3(MathVector.ClosestPointOnLineSegment(multiLinePath.linePaths[i].lowerPointWorldSpace, multiLinePath.linePaths[i].higherPointWorldSpace, (Vector2) myTransform.position)) - myTransform.position;
 			float m = offset.magnitude;
-			if(m < sqrDist)
+			if(m < closestDist)
 			{
-				sqrDist = m;
+				closestDist = m;
 				offsetToLine = offset;
 				currentPathId = i;
 			}

@@ -41,7 +41,7 @@ public class VisibilityCheck : ValueBehaviour
 	}
 
 	/// <summary>
-	/// Drops destroyed renderers from the array, and stillExist counts the missing entries. Five
+	/// Drops destroyed renderers from the array, counting them in destroyedCount first. Five
 	/// entries with two destroyed leave an array of three.
 	/// </summary>
 	void CheckSpritesStillExist()
@@ -49,16 +49,16 @@ public class VisibilityCheck : ValueBehaviour
 		if(renderersToCheck == null || renderersToCheck.Length == 0)
 			return;
 
-		int stillExist = 0;
+		int destroyedCount = 0;
 		for(int i = 0; i < renderersToCheck.Length; i++)
 		{
 			if(renderersToCheck[i] == null)
-				stillExist ++;
+				destroyedCount ++;
 		}
 
-		if(stillExist > 0)
+		if(destroyedCount > 0)
 		{
-			SpriteRenderer[] newArray = new SpriteRenderer[renderersToCheck.Length - stillExist];
+			SpriteRenderer[] newArray = new SpriteRenderer[renderersToCheck.Length - destroyedCount];
 			int index = 0;
 			for(int i = 0; i < renderersToCheck.Length; i++)
 			{

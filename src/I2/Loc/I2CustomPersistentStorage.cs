@@ -10,24 +10,24 @@ namespace I2.Loc
             try
             {
                 // A null value throws here and is only logged.
-                int num = value.Length;
-                int num2 = 8000;
-                if (num <= num2)
+                int length = value.Length;
+                int chunkSize = 8000;
+                if (length <= chunkSize)
                 {
                     PlayerPrefs2.SetString(key, value);
                     return;
                 }
                 // 20001 chars gives CeilToInt(20001 / 8000) = 3 chunks, keyed "[I2split]0"+key to
                 // "[I2split]2"+key, the last holding 4001 chars.
-                int num3 = Mathf.CeilToInt((float)num / num2);
-                for (int i = 0; i < num3; i++)
+                int chunkCount = Mathf.CeilToInt((float)length / chunkSize);
+                for (int i = 0; i < chunkCount; i++)
                 {
-                    int num4 = num2 * i;
-                    PlayerPrefs2.SetString(string.Format("{0}{1}{2}", "[I2split]", i, key), value.Substring(num4, Mathf.Min(num2, num - num4)));
+                    int chunkStart = chunkSize * i;
+                    PlayerPrefs2.SetString(string.Format("{0}{1}{2}", "[I2split]", i, key), value.Substring(chunkStart, Mathf.Min(chunkSize, length - chunkStart)));
                 }
                 // The marker is written only after every chunk, so a failure midway leaves the
                 // key's earlier value in place.
-                PlayerPrefs2.SetString(key, "[I2split]" + num3);
+                PlayerPrefs2.SetString(key, "[I2split]" + chunkCount);
             }
             catch (Exception)
             {
@@ -44,9 +44,9 @@ namespace I2.Loc
                 {
                     // A value that starts with the marker but has no number after it makes this
                     // throw, and defaultValue is returned.
-                    int num = int.Parse(text.Substring("[I2split]".Length));
+                    int chunkCount = int.Parse(text.Substring("[I2split]".Length));
                     text = "";
-                    for (int i = 0; i < num; i++)
+                    for (int i = 0; i < chunkCount; i++)
                     {
                         // A missing chunk reads as empty.
                         text += PlayerPrefs2.GetString(string.Format("{0}{1}{2}", "[I2split]", i, key), "");
@@ -66,11 +66,11 @@ namespace I2.Loc
             try
             {
                 // The null default means an absent key skips chunk deletion.
-                string @string = PlayerPrefs2.GetString(key, null);
-                if (!string.IsNullOrEmpty(@string) && @string.StartsWith("[I2split]"))
+                string storedValue = PlayerPrefs2.GetString(key, null);
+                if (!string.IsNullOrEmpty(storedValue) && storedValue.StartsWith("[I2split]"))
                 {
-                    int num = int.Parse(@string.Substring("[I2split]".Length));
-                    for (int i = 0; i < num; i++)
+                    int chunkCount = int.Parse(storedValue.Substring("[I2split]".Length));
+                    for (int i = 0; i < chunkCount; i++)
                     {
                         PlayerPrefs2.DeleteKey(string.Format("{0}{1}{2}", "[I2split]", i, key));
                     }
