@@ -31,8 +31,8 @@ public class AttachablePickup : Attachable {
 			Debug.LogWarning("Missing attachable after green!", gameObject);
 		// Pickup and drop points are fixed in world space at Start, so moving the carrier
 		// afterwards does not move them.
-		objectPickupWorld = (Vector2)redPickupLocation + (Vector2)transform.position;
-		objectDropWorld = (Vector2)greenDropLocation + (Vector2)transform.position;
+		objectPickupWorld = redPickupLocation + (Vector2)transform.position;
+		objectDropWorld = greenDropLocation + (Vector2)transform.position;
 		if (carryingObject != null) {
 			carryingObject.parent = transform;
 			if (sortOnPickup)

@@ -48,7 +48,7 @@ public class FindableIndicator : MonoBehaviour
 		indicators = new GameObject[Findable.targets.Count];
 		for(int i=0; i<Findable.targets.Count;i++)
 		{
-			indicators[i] = (GameObject)Instantiate(indicator, Findable.targets[i].transform.position, Quaternion.identity);
+			indicators[i] = Instantiate(indicator, Findable.targets[i].transform.position, Quaternion.identity);
 			// The indicator prefab must carry a PositionFollow component.
 			indicators[i].GetComponent<PositionFollow>().meFollowObject = Findable.targets[i].transform;
 		}

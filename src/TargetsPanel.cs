@@ -121,7 +121,7 @@ public class TargetsPanel : MonoBehaviour
             return;
         }
 
-        scroller.AnimateTo((RectTransform)findable.interfacePreview.rectTransform);
+        scroller.AnimateTo(findable.interfacePreview.rectTransform);
     }
 
 	/// <summary>
