@@ -93,7 +93,7 @@ public class AnimationSoundTests : GameTest
 
     static bool Plays(Animator animator, string state) { return animator.GetCurrentAnimatorStateInfo(0).IsName(state); }
 
-    // ---- job 14: animate sprites and characters ----
+    // ---- animate sprites and characters ----
 
     [Fact]
     public void AFlipbookCyclesItsFramesAndATappedCharacterSwapsAndRestoresItsArms()
@@ -116,7 +116,7 @@ public class AnimationSoundTests : GameTest
         Assert.Equal("", Errors);
     }
 
-    // ---- job 15: hear the level ----
+    // ---- hear the level ----
 
     /// <summary>The pooled voices of the SoundManager that play now, as "clip@volume heard".</summary>
     static string Playing()
@@ -173,7 +173,7 @@ public class AnimationSoundTests : GameTest
         Assert.Equal("", Errors);
     }
 
-    // ---- the rules the jobs rest on ----
+    // ---- the rules beneath them ----
 
     [Fact]
     public void FlipbooksLoopStopOrShuffleTheirFramesAndFlipsFollowTheirRate()

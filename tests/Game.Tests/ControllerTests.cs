@@ -6,7 +6,7 @@ using UnityEngine.EventSystems;
 using UnityEngine.UI;
 using Xunit;
 
-/// <summary>Playing with a controller or a custom cursor (job 10).</summary>
+/// <summary>Playing with a controller or a custom cursor.</summary>
 public class ControllerTests : GameTest, IDisposable
 {
     void IDisposable.Dispose()

@@ -42,7 +42,7 @@ public class ExtraTests : GameTest
         ClickWorld(Findable.targets[2].transform.position);
     }
 
-    // ---- job 17: achievements ----
+    // ---- achievements ----
 
     [Fact]
     public void CompletingAThemeUnlocksAndStoresItsAchievementAndTheOverlayOpensOnAchievements()
@@ -104,7 +104,7 @@ public class ExtraTests : GameTest
         Assert.Empty(SaveGame.GetAchievementsToUnlock());
     }
 
-    // ---- job 18: the store's licence check ----
+    // ---- the store's licence check ----
 
     [Fact]
     public void TheLicenceCheckIsRefusedAndShowsItsOverlayAndNeverLoadsTheFirstLevel()
@@ -148,7 +148,7 @@ public class ExtraTests : GameTest
         Assert.Equal(Scenes.TapTap, ActiveScene);
     }
 
-    // ---- job 19: the anti-addiction statement ----
+    // ---- the anti-addiction statement ----
 
     [Fact]
     public void TheAntiAddictionStatementShowsForItsTimeThenTheFirstLevelLoads()
@@ -162,7 +162,7 @@ public class ExtraTests : GameTest
         Assert.Equal("", Errors);
     }
 
-    // ---- job 20: event mode ----
+    // ---- event mode ----
 
     [Fact]
     public void InEventModeAnIdlePlayerIsResetToTheFirstLevelWithTheSavesCleared()
@@ -268,7 +268,7 @@ public class ExtraTests : GameTest
         Assert.Equal("any time now!!!", timer.timerText.text);
     }
 
-    // ---- job 21: developer tools ----
+    // ---- developer tools ----
 
     [Fact]
     public void TheDebugShortcutsCompleteResetAndMoveBetweenLevels()

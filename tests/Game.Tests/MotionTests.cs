@@ -3,7 +3,7 @@ using UnityEngine;
 using UnityEngine.Events;
 using Xunit;
 
-/// <summary>Paths, vehicles, walkers, idle motion (job 12) and conveyors (job 13) in a booted level: made
+/// <summary>Paths, vehicles, walkers, idle motion and conveyors in a booted level: made
 /// under an inactive root whose activation runs Awake once all fields are set, as a scene load does.</summary>
 public class MotionTests : GameTest
 {

@@ -2,7 +2,7 @@ using System.Collections.Generic;
 using UnityEngine;
 using Xunit;
 
-/// <summary>Finding targets (job 2) and looking around the level (job 3).</summary>
+/// <summary>Finding targets and looking around the level.</summary>
 public class PlayTests : GameTest
 {
     readonly List<string> played = new List<string>();
